@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Currently behaves like a plain Button.
+/// </summary>
+public class UIButton : Button {
+
+	private string mAudioName;
+
+    void Awake() {
+    }
+	
+	public override void OnPointerClick(PointerEventData eventData) {
+		base.OnPointerClick(eventData);
+    }
+}

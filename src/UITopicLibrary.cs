@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Stores;
+using DG.Tweening;
+
+public  class UITopicLibrary : UIDialog {
+
+    public Text mTitle;
+    public ScrollRect mScroll;
+    public Transform mParent;
+    private Dictionary<string, UIPaintImageItem> imageMap = new Dictionary<string, UIPaintImageItem>();
+    private List<string> imageWillUpdate = new List<string>();
+
+
+    void Awake()
+    {
+        // Updates arriving while the dialog is hidden are queued and applied on the next show.
+        Messenger.AddListener<string>("game_poly_update", OnPolyImageUpdate);
+    }
+
+
+    protected override void BeforeShow()
+    {
+        if (imageWillUpdate.Count > 0) {
+            foreach (var imageName in imageWillUpdate) {
+                if (imageMap.ContainsKey(imageName)) {
+                    imageMap[imageName].StartUpdate();
+                }
+            }
+            imageWillUpdate.Clear();
+        }
+    }
+
+    public override void DoClose()
+    {
+        // Closing is refused while a child float dialog is open.
+        if (floatSonDialog.Count > 0)
+        {
+            return;
+        }
+        afterCloseCallback = () =>
+        {
+            RemoveItems();
+        };
+        Close(true);
+    }
+
+    public void SetTitle(string title) 
+    {
+        mTitle.text = title;
+    }
+
+    void CreatePaintImageItems(string targetPics)
+    {
+        List<DataPics> dataPics = Singleton<DataManager>.Instance.GetBannerTargetPics(targetPics);
+        for (int i = 0; i < dataPics.Count; i++) 
+        {
+            UIPaintImageItem image = UIPaintImageItem.Create(mParent, dataPics[i], ItemClick);
+            image.StartUpdate();
+            // Duplicate ids keep the first item in the map; later ones are created but not
+            // tracked, so RemoveItems does not destroy them.
+            if (!imageMap.ContainsKey(dataPics[i].pic_id))
+            {
+                imageMap.Add(dataPics[i].pic_id, image);
+            }
+        }
+    }
+
+    public void SetItems(string targetPics)
+    {
+        mScroll.verticalNormalizedPosition = 1f;
+        RemoveItems();
+        CreatePaintImageItems(targetPics);
+    }
+
+    public void RemoveItems()
+    {
+        foreach (UIPaintImageItem item in imageMap.Values)
+        {
+            Destroy(item.gameObject);
+        }
+        imageMap.Clear();
+    }
+
+    void ItemClick() 
+    {
+        UIControl.gUIControl.Loading(() => {
+            UIControl.gUIControl.PreStartGame(() => {
+                // The game is made the child dialog before this one closes.
+                SetSonDialog(UIControl.gUIControl.uiGame);
+                Close(true);
+                UIControl.gUIControl.uiLoading.Close(true);
+            });
+        });
+    }
+
+    void OnPolyImageUpdate(string fileName) {
+        imageWillUpdate.Add(fileName);
+    }
+}
