@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using XiaoMing;
+using SolviVex;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

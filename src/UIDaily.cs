@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Define;
+using static Define;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;

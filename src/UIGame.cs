@@ -745,7 +745,7 @@ public class UIGame : UIDialog
 
             UIPolyButton button = UIPolyButton.Create(mBar);
             var origin = polyList[i];
-            UIPoly poly = UIPoly.Create(button.mPolyParent, origin.stringPath, origin.svgColor, origin.index, fillColor:true, animation:false);
+            UIPoly poly = UIPoly.Create(button.mPolyParent, origin.stringPath, origin.svgColor, origin.index, hasNumber:true, useGL:false);
             button.SetPoly(poly);
             SetIntoScrollRect(poly);
 

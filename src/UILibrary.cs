@@ -178,7 +178,7 @@ public class UILibrary : UIDialog
 
 	void ItemClick ()
 	{
-		var loadingDial = UIControl.gUIControl.Loading(
+		UIControl.gUIControl.Loading(
 			delegate{
 				UIControl.gUIControl.PreStartGame(delegate{
 					SetSonDialog(UIControl.gUIControl.uiGame);

@@ -35,8 +35,8 @@ public class UIMore : UIFloatDialog
 			uiDialogs.Add (moreDialog [i]);
 		}
 		this.mScrollController.SetPageNum (1);
-        this.mScrollController.LocateTargetHorizontalItem (0);
-        this.mScrollController.LocateTargetVerticalItem (0);
+        this.mScrollController.LocateTargetHorizontalItem (0, 0, false);
+        this.mScrollController.LocateTargetVerticalItem (0, 0, false);
 	}
 
 	public void CreateMoreItem()

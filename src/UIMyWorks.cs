@@ -117,7 +117,7 @@ public class UIMyWorks : UIDialog
 
 	void ItemClick ()
 	{
-		var loadingDial = UIControl.gUIControl.Loading(
+		UIControl.gUIControl.Loading(
 			delegate(){
 				UIControl.gUIControl.PreStartGame(delegate(){
 					SetSonDialog(UIControl.gUIControl.uiGame);

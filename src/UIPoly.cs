@@ -287,7 +287,7 @@ public class UIPoly : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBe
 
         if(isShow)
         {
-            if(UIControl.gUIControl.GetCurrentScale() == UIControl.SCALE.SMALL &&
+            if(UIControl.gUIControl.GetCurrentScale() == UIControl.SCALE.NORMAL &&
                 Stroke.startWidth != DEFAULT_LINE_WIDTH)
             {
                 Stroke.startWidth = DEFAULT_LINE_WIDTH * 1.6f;

@@ -25,7 +25,7 @@ public  class UITopicLibrary : UIDialog {
         if (imageWillUpdate.Count > 0) {
             foreach (var imageName in imageWillUpdate) {
                 if (imageMap.ContainsKey(imageName)) {
-                    imageMap[imageName].StartUpdate();
+                    imageMap[imageName].StartUpdate(0);
                 }
             }
             imageWillUpdate.Clear();
@@ -57,7 +57,7 @@ public  class UITopicLibrary : UIDialog {
         for (int i = 0; i < dataPics.Count; i++) 
         {
             UIPaintImageItem image = UIPaintImageItem.Create(mParent, dataPics[i], ItemClick);
-            image.StartUpdate();
+            image.StartUpdate(0);
             // Duplicate ids keep the first item in the map; later ones are created but not
             // tracked, so RemoveItems does not destroy them.
             if (!imageMap.ContainsKey(dataPics[i].pic_id))
