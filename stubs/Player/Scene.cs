@@ -99,11 +99,21 @@ public static class Scene
             Wire(c);
         Wire(control);
         Wire(board.GetComponent<UIBoard>());
-        foreach (Type t in new[] { typeof(UIMore), typeof(UIQuitWindow), typeof(SelfAdQuitDialog), typeof(UITimeOut), typeof(UIHintGuide) })
+        foreach (Type t in new[] { typeof(UITopicLibrary), typeof(UIMore), typeof(UIQuitWindow), typeof(SelfAdQuitDialog), typeof(UITimeOut), typeof(UIHintGuide) })
             sLinks[t].gameObject.SetActive(false);
         ArrangeScreens();
 
+        // The scene's carousels wake before the screens that fill them, as they do in Unity.
+        UIScrollRectController[] carousels = scene.GetComponentsInChildren<UIScrollRectController>(true);
+        Transform[] parents = Array.ConvertAll(carousels, c => c.transform.parent);
+        foreach (UIScrollRectController c in carousels)
+        {
+            c.transform.SetParent(scene.transform, false);
+            c.transform.SetSiblingIndex(2);
+        }
         scene.SetActive(true);
+        for (int i = 0; i < carousels.Length; i++)
+            carousels[i].transform.SetParent(parents[i], false);
         Engine.Frame();
         return scene;
     }
@@ -260,7 +270,7 @@ public static class Scene
     static void ArrangeScreens()
     {
         UILibrary library = (UILibrary)sLinks[typeof(UILibrary)];
-        library.mBannerContent = (RectTransform)library.mBannerScrollController.transform;
+        library.mBannerScrollController.transform.SetParent(library.mBannerContent, false);
         VerticalScrollControl rows = library.mScroll.gameObject.AddComponent<VerticalScrollControl>();
         rows.mScrollRect = library.mScroll;
         rows.viewPort = library.mScroll.viewport;

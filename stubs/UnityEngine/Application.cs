@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
         public static string persistentDataPath { get; set; }
-        public static string identifier { get; set; } = "com.solvivex.polyart";
+        public static string identifier { get; set; } = "com.example.colorbynumber";
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -89,6 +89,7 @@ namespace UnityEngine
             sPending.Clear();
             sFrame = 0;
             Input.Reset();
+            Random.InitState(0);
         }
 
         /// <summary>Sends OnApplicationPause(paused) to the behaviours of active objects.</summary>
