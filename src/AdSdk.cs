@@ -103,11 +103,18 @@ public class AdSdk : Singleton<AdSdk>
             ad.LoadBannerAgain();
     }
 
+    /// <summary>
+    /// Only loaded banners are hidden: AdFacebook disposes the view, and a view disposed while its
+    /// request is in flight would keep LoadBannerAgain skipped for good.
+    /// </summary>
     public void HideBanner()
     {
         mBannerWanted = false;
         foreach (AdBase ad in mAds)
-            ad.HideBanner();
+        {
+            if (ad.IsBannerLoaded())
+                ad.HideBanner();
+        }
     }
 
     /// <summary>

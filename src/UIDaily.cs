@@ -154,11 +154,11 @@ public class UIDaily : UIDialog
             date--;
             DataDailyPics pics = mAllDailyPics[i];
             UIPaintImageItem item = UIPaintImageItem.Create(mScroll.content, pics, date, ItemClick);
-            item.StartUpdate(0);
             // Uses the year and month of currentDate, so it must point at the month being built
             // before this runs.
             DateTime dt = new DateTime(currentDate.Year, currentDate.Month, date);
             item.SetDailyDate(dt);
+            item.StartUpdate(0);
             beginIndex++;
             // Dictionary.Add throws on a repeated key, so each picture may be built only once.
             // This is why paging reuses items whose month already exists.
@@ -202,9 +202,9 @@ public class UIDaily : UIDialog
             date--;
             DataDailyPics pics = mAllDailyPics[i];
             UIPaintImageItem item = UIPaintImageItem.Create(mScroll.content, pics, date, ItemClick);
-            item.StartUpdate(0);
             DateTime dt = new DateTime(currentDate.Year, currentDate.Month, date);
             item.SetDailyDate(dt);
+            item.StartUpdate(0);
             // Waits a frame whenever the list index is a multiple of 5 minus one, so a month's
             // items are spread over several frames.
             if ((i + 1) % 5 == 0)

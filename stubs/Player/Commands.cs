@@ -33,6 +33,7 @@ public static class Commands
                     Engine.Frame();
                     return "scrolled " + s.name + " to " + a[2];
                 case "drag": return Drag(Find(a[1]), new Vector2(Num(a[2]), Num(a[3])));
+                case "wheel": return Wheel(Find(a[1]), Num(a[2]));
                 case "where": return a[1] + " at " + Where(Find(a[1]));
                 case "wait":
                     Engine.Run(Num(a[1]));
@@ -120,10 +121,12 @@ public static class Commands
     {
         foreach (Component c in go.mComponents)
         {
-            MethodInfo m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+            MethodInfo m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length >= args.Length
+                && x.GetParameters().Count(p => !p.IsOptional) <= args.Length);
             if (m == null)
                 continue;
-            object[] values = m.GetParameters().Select((p, i) => p.ParameterType.IsEnum
+            // A parameter left out takes its default, as a scene button wired with no argument.
+            object[] values = m.GetParameters().Select((p, i) => i >= args.Length ? p.DefaultValue : p.ParameterType.IsEnum
                 ? Enum.Parse(p.ParameterType, args[i])
                 : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             object result = m.Invoke(c, values);
@@ -162,7 +165,8 @@ public static class Commands
     }
 
     /// <summary>
-    /// Presses the object, holds it half a second, drags it to the screen point and releases it.
+    /// Presses the object, holds it half a second, drags it to the screen point over half a second
+    /// (as a hand does) and releases it.
     /// </summary>
     static string Drag(GameObject go, Vector2 to)
     {
@@ -173,9 +177,9 @@ public static class Commands
         Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
         Engine.Run(0.6f);
         Send<IBeginDragHandler>(go, h => h.OnBeginDrag(e));
-        for (int i = 1; i <= 10; i++)
+        for (int i = 1; i <= 30; i++)
         {
-            e.position = from + (to - from) * (i / 10f);
+            e.position = from + (to - from) * (i / 30f);
             Input.mousePosition = e.position;
             Send<IDragHandler>(go, h => h.OnDrag(e));
             Engine.Frame();
@@ -185,6 +189,24 @@ public static class Commands
         Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
         Engine.Run(0.5f);
         return "dragged " + go.name + " from " + from + " to " + to;
+    }
+
+    /// <summary>
+    /// Holds the mouse button on the object and turns the mouse wheel by delta for one frame.
+    /// </summary>
+    static string Wheel(GameObject go, float delta)
+    {
+        PointerEventData e = new PointerEventData { position = Where(go) };
+        Input.mousePosition = e.position;
+        Input.SetMouseButton(0, true);
+        Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
+        Input.SetAxis("Mouse ScrollWheel", delta);
+        Engine.Frame();
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        Input.SetMouseButton(0, false);
+        Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
+        Engine.Frame();
+        return "turned the wheel by " + delta + " on " + go.name;
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ public static class Program
     public static void Main(string[] args)
     {
         Scene.Build(args.Length > 0 ? Path.GetFullPath(args[0]) : Path.Combine(Scene.Root, ".save"));
-        Console.WriteLine("game started; commands: tree [name], call <name> <Method> [args], click <name>, scroll <name> <0..1>, drag <name> <x> <y>, where <name>, wait <seconds>, quit");
+        Console.WriteLine("game started; commands: tree [name], call <name> <Method> [args], click <name>, scroll <name> <0..1>, drag <name> <x> <y>, wheel <name> <delta>, where <name>, wait <seconds>, quit");
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -99,7 +99,9 @@ public static class Scene
             Wire(c);
         Wire(control);
         Wire(board.GetComponent<UIBoard>());
-        foreach (Type t in new[] { typeof(UITopicLibrary), typeof(UIMore), typeof(UIQuitWindow), typeof(SelfAdQuitDialog), typeof(UITimeOut), typeof(UIHintGuide) })
+        // The daily calendar too waits inactive: its Awake starts the timer that lets it page,
+        // which closing it at start would stop.
+        foreach (Type t in new[] { typeof(UITopicLibrary), typeof(UIMore), typeof(UIQuitWindow), typeof(SelfAdQuitDialog), typeof(UITimeOut), typeof(UIHintGuide), typeof(UIDaily) })
             sLinks[t].gameObject.SetActive(false);
         ArrangeScreens();
 
@@ -277,8 +279,37 @@ public static class Scene
         rows.itemsParent = library.mScroll.content;
         rows.verticalItemHeight = 300;
         rows.addVisibleListener = true;
+        // The tile lists lay their tiles out in rows; My Works and a topic build theirs in the
+        // scroll content.
+        UIMyWorks works = (UIMyWorks)sLinks[typeof(UIMyWorks)];
+        UITopicLibrary topic = (UITopicLibrary)sLinks[typeof(UITopicLibrary)];
+        Object.Destroy(works.mParent.gameObject);
+        Object.Destroy(topic.mParent.gameObject);
+        works.mParent = works.mScroll.content;
+        topic.mParent = topic.mScroll.content;
+        foreach (ScrollRect s in new[] { library.mScroll, works.mScroll, topic.mScroll })
+            s.content.gameObject.AddComponent<Grid>();
         UIMore more = (UIMore)sLinks[typeof(UIMore)];
         more.mScrollController.horizontalMovePage = false;
+        // The game screen: the bars and tips play show/hide animations; the tray of pieces (mBar) is
+        // the content of the scroll area at the bottom of the screen (y 100).
+        UIGame game = (UIGame)sLinks[typeof(UIGame)];
+        foreach (string f in new[] { "mTopNormal", "mTopComplete", "mBottomNormal", "mBottomComplete", "mWaterMask", "mHintTips", "mNumberTips", "mMusicTips", "mUseHintTips" })
+            ((GameObject)Get(game, f)).AddComponent<Animation>();
+        ((GameObject)Get(game, "mFinishEffect")).AddComponent<ParticleSystem>();
+        // The tool buttons sit in the tool bar, each icon in its button; the first name holds the rest.
+        string[][] tools = { new[] { "mTools", "mHintItem", "mNumberItem", "mMusicOn", "mMusicOff", "mZoomItem" },
+            new[] { "mHintItem", "mHintOn", "mHintOff", "mHintCounter", "mHintAdd" }, new[] { "mHintCounter", "mHintNumber" },
+            new[] { "mNumberItem", "mNumberOn", "mNumberOff" }, new[] { "mZoomItem", "mZoomIn", "mZoomOut" } };
+        Func<string, Transform> part = f => Get(game, f) is GameObject g ? g.transform : ((Component)Get(game, f)).transform;
+        foreach (string[] t in tools)
+            for (int i = 1; i < t.Length; i++)
+                part(t[i]).SetParent(part(t[0]), false);
+        game.mScrollRect.transform.localPosition = new Vector3(0, -540f, 0);
+        RectTransform bar = (RectTransform)Get(game, "mBar");
+        bar.SetParent(game.mScrollRect.viewport, false);
+        Object.Destroy(game.mScrollRect.content.gameObject);
+        game.mScrollRect.content = bar;
     }
 
     static GameObject Template(string name, Type type, string rootField = null)
@@ -317,8 +348,8 @@ public static class Scene
         Template("UITipVideoUnavailable", typeof(UITipVideoUnavailable));
         Template("UIGetCrown", typeof(UIGetCrown));
         Template("UIMoreListItem", typeof(UIMoreListItem));
-        Template("UIPaintImageItem", typeof(UIPaintImageItem));
-        Template("UIDailyImageItem", typeof(UIPaintImageItem));
+        Tile(Template("UIPaintImageItem", typeof(UIPaintImageItem)));
+        Tile(Template("UIDailyImageItem", typeof(UIPaintImageItem)));
 
         UIPoly p = Template("UIPoly", typeof(UIPoly), "mRect").GetComponent<UIPoly>();
         Component mesh = (Component)Get(p, "Mesh");
@@ -328,6 +359,19 @@ public static class Scene
 
         GameObject button = Template("UIPolyButton", typeof(UIPolyButton));
         ((RectTransform)button.transform).sizeDelta = new Vector2(100, 100);
+    }
+
+    /// <summary>
+    /// A picture tile: its parts in one frame, child 0, which VerticalScrollControl shows only in
+    /// view; the date shows on daily tiles only (their Create turns it on).
+    /// </summary>
+    static void Tile(GameObject tile)
+    {
+        Transform frame = Node("Frame", null).transform;
+        foreach (Transform part in tile.transform)
+            part.SetParent(frame, false);
+        frame.SetParent(tile.transform, false);
+        tile.GetComponent<UIPaintImageItem>().gDailyDate.SetActive(false);
     }
 
     static object Get(object o, string field)

@@ -1,6 +1,7 @@
 // Stand-in for Facebook Audience Network (ads), not rebuilt: LoadAd answers ...DidLoad, Show of an
 // interstitial answers DidClose, Show of a rewarded video answers WillLogImpression, Complete and
 // DidClose, each on the next frame through the object the ad was registered to. Nothing is shown.
+// With no network (Application.internetReachability) a rewarded video load fails.
 using System;
 using UnityEngine;
 
@@ -68,7 +69,12 @@ namespace AudienceNetwork
         public Action<string> RewardedVideoAdDidFailWithError;
 
         public RewardedVideoAd(string placementId) { }
-        public void LoadAd() { Answer(() => RewardedVideoAdDidLoad); }
+        public void LoadAd()
+        {
+            Answer(() => Application.internetReachability != NetworkReachability.NotReachable ? RewardedVideoAdDidLoad
+                : () => RewardedVideoAdDidFailWithError?.Invoke("Network Error"));
+        }
+
         public void Show() { Answer(() => RewardedVideoAdWillLogImpression, () => RewardedVideoAdComplete, () => RewardedVideoAdDidClose); }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's sound, animation and rendering components (AudioSource, Animation,
 // Renderer, MeshRenderer, LineRenderer, TextMesh, ParticleSystem, Canvas), GL and GUI, and the
-// Android bridge (AndroidJavaObject/Class). Nothing plays or draws here: they hold their values.
+// Android bridge (AndroidJavaObject/Class: a device with the InstalledPackages setting). Nothing
+// plays or draws here: they hold their values.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -129,15 +130,31 @@ namespace UnityEngine
         public Color textColor { get; set; }
     }
 
-    /// <summary>A Java object on Android. There is no Android device: it holds nothing and calls return default.</summary>
+    /// <summary>A Java object of the Android device stand-in: the package manager lists InstalledPackages
+    /// (a setting: the apps on the device), moveTaskToBack answers true, other calls return default.</summary>
     public class AndroidJavaObject
     {
+        public static List<string> InstalledPackages = new List<string>();
+        private object mValue;
+
         public AndroidJavaObject(string className, params object[] args) { }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => default;
+        public T Call<T>(string methodName, params object[] args)
+        {
+            object r = methodName switch
+            {
+                "getPackageManager" => new AndroidJavaObject(methodName),
+                "getInstalledPackages" => new AndroidJavaObject(methodName) { mValue = new List<string>(InstalledPackages) },
+                "size" => ((List<string>)mValue).Count,
+                "get" => new AndroidJavaObject(methodName) { mValue = ((List<string>)mValue)[(int)args[0]] },
+                "moveTaskToBack" => true,
+                _ => null
+            };
+            return r is T t ? t : default;
+        }
         public T CallStatic<T>(string methodName, params object[] args) => default;
-        public T GetStatic<T>(string fieldName) => default;
-        public T Get<T>(string fieldName) => default;
+        public T GetStatic<T>(string fieldName) => fieldName == "currentActivity" ? (T)(object)new AndroidJavaObject(fieldName) : default;
+        public T Get<T>(string fieldName) => fieldName == "packageName" ? (T)mValue : default;
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -1,9 +1,13 @@
-// Stand-in for UnityEngine.Purchasing (Unity IAP). Billing is not rebuilt: Initialize answers
-// OnInitialized with the products added, none with a receipt; InitiatePurchase answers
-// OnPurchaseFailed (unpaid), unless a test has called UnityPurchasing.TestPayNextPurchase.
+// Stand-in for UnityEngine.Purchasing (Unity IAP). Billing is not rebuilt: InitiatePurchase answers
+// OnPurchaseFailed (unpaid), unless a test has called UnityPurchasing.TestPayNextPurchase; a paid
+// purchase gets a Google Play receipt that the store keeps for the device (the save folder).
+// Initialize answers OnInitialized with the products added and the device's receipts (none unless
+// a test paid); with no network (Application.internetReachability) it does not answer, as Unity
+// IAP waits for the network.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
@@ -99,6 +103,8 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         private static bool sPayNext;
+        // Receipts by device (persistentDataPath), then by product id.
+        private static readonly Dictionary<string, Dictionary<string, string>> sReceipts = new Dictionary<string, Dictionary<string, string>>();
 
         /// <summary>TEST-ONLY switch: the NEXT InitiatePurchase answers ProcessPurchase with a receipt
         /// instead of OnPurchaseFailed. Only tests call it; never src/ or the player.</summary>
@@ -106,13 +112,20 @@ namespace UnityEngine.Purchasing
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            Store store = new Store { mListener = listener, products = new ProductCollection { all = builder.mProducts.ToArray() } };
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+                return;
+            if (!sReceipts.TryGetValue(Application.persistentDataPath, out Dictionary<string, string> owned))
+                sReceipts[Application.persistentDataPath] = owned = new Dictionary<string, string>();
+            foreach (Product p in builder.mProducts)
+                p.receipt = owned.GetValueOrDefault(p.definition.id);
+            Store store = new Store { mListener = listener, mOwned = owned, products = new ProductCollection { all = builder.mProducts.ToArray() } };
             listener.OnInitialized(store, store);
         }
 
         private class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {
             internal IStoreListener mListener;
+            internal Dictionary<string, string> mOwned;
             public ProductCollection products { get; internal set; }
 
             public void InitiatePurchase(Product product)
@@ -124,7 +137,10 @@ namespace UnityEngine.Purchasing
                 }
                 sPayNext = false;
                 product.transactionID = Guid.NewGuid().ToString("N");
-                product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
+                string json = "{\"orderId\":\"" + product.transactionID + "\",\"productId\":\"" + product.definition.id + "\",\"purchaseState\":0}";
+                string payload = "{\"json\":" + JsonSerializer.Serialize(json) + "}";
+                product.receipt = mOwned[product.definition.id] = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"" + product.transactionID
+                    + "\",\"Payload\":" + JsonSerializer.Serialize(payload) + "}";
                 mListener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
             }
 

@@ -1,0 +1,183 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class PlayTests
+{
+    static UIControl UI => UIControl.gUIControl;
+
+    /// <summary>
+    /// Taps the picture's library tile and waits for the board.
+    /// </summary>
+    static void Open(string pic)
+    {
+        UIPaintImageItem[] tiles = UI.uiLibrary.mScroll.content.GetComponentsInChildren<UIPaintImageItem>();
+        Play.Do("call UIPaintImageItem(Clone)#" + (Array.FindIndex(tiles, t => t.mDataLevelName == pic) + 1) + " OnClick");
+        Play.Do("wait 3");
+    }
+
+    static Color Colour(UIPoly p)
+    {
+        return p.GetComponentInChildren<MeshRenderer>(true).material.color;
+    }
+
+    static bool Shown(string name)
+    {
+        return Commands.Find(name).activeInHierarchy;
+    }
+
+    [Fact]
+    public void OpeningAPictureBuildsBoardAndTrayAndZoomsToTheFirstShape()
+    {
+        Play.Start();
+        Open("p01");
+
+        Assert.True(UI.uiGame.gameObject.activeSelf && !UI.uiLibrary.gameObject.activeSelf && !UI.uiLoading.gameObject.activeSelf);
+        Assert.Equal(6, UI.uiBoard.polyList.Count);
+        Assert.Equal(new[] { "1", "2", "3", "4", "5", "6" }, UI.uiGame.polyButtons.Where(b => b.gameObject.activeSelf).Select(b => b.mIndex.text));
+        Vector3 first = UI.uiBoard.polyList[0].GetCenterPosition();
+        Assert.Equal(2.5f, UI.uiBoard.cameraViewScale);
+        Assert.Equal(new Vector3(first.x, first.y, UI.GetCameraDistanceByScale(2.5f)), UI.gameCamera.transform.position);
+    }
+
+    [Fact]
+    public void APieceOnItsOutlinePaintsAndIsKeptAfterLeavingAndOpeningAgain()
+    {
+        Play.Start();
+        Open("p01");
+        // The opening zoom centres shape 1; above the picture is no outline.
+        Play.Do("drag UIPolyButton(Clone) 360 640");
+        Assert.True(DataLevel.Instance.LoadLevel("p01").isPainted(1));
+        Assert.Equal(UI.uiBoard.polyList[0].svgColor, Colour(UI.uiBoard.polyList[0]));
+        string saved = PlayerPrefs.GetString("p01");
+        Play.Do("drag UIPolyButton(Clone) 360 1200");
+        Assert.Equal(saved, PlayerPrefs.GetString("p01"));
+        Assert.True(UI.uiGame.polyButtons[1].gameObject.activeInHierarchy);
+
+        // The tile reloads its picture only for a later time stamp, in whole seconds.
+        Thread.Sleep(1000);
+        Play.Do("call UIGame ExitGame");
+        Play.Do("wait 2");
+        Assert.True(UI.uiLibrary.gameObject.activeSelf && !UI.uiGame.gameObject.activeSelf);
+        Assert.True(File.Exists(Path.Combine(Play.Save, "Up01.png")));
+        Assert.Contains("p01", DataLevel.Instance.LoadMyWorkLevels());
+        UIPaintImageItem tile = UI.uiLibrary.mScroll.content.GetComponentsInChildren<UIPaintImageItem>().First(t => t.mDataLevelName == "p01");
+        Assert.Equal(512, tile.mImage.texture.width);
+
+        Play.Restart();
+        Open("p01");
+        Assert.Equal(new[] { false, true }, UI.uiGame.polyButtons.Take(2).Select(b => b.gameObject.activeSelf));
+        Assert.Equal(UI.uiBoard.polyList[0].svgColor, Colour(UI.uiBoard.polyList[0]));
+        Assert.NotEqual(UI.uiBoard.polyList[1].svgColor, Colour(UI.uiBoard.polyList[1]));
+    }
+
+    [Fact]
+    public void AHintZoomsToTheOutlineAndAtZeroAVideoGivesTen()
+    {
+        Play.Start();
+        Open("p01");
+        Play.Do("call UIGame ToggleHint");
+        // The hint centres shape 2 200 px above the middle of the screen.
+        Play.Do("drag UIPolyButton(Clone)#2 360 840");
+        Assert.Equal(UI.uiBoard.polyList[1].GetCenterPosition().x, UI.gameCamera.transform.position.x);
+        Assert.True(DataLevel.Instance.LoadLevel("p01").isPainted(2));
+        Assert.Contains("\"hintCount\":39", PlayerPrefs.GetString(ItemsManager.ITEMS_SAVE_NAME));
+
+        // The rest of the hints used up.
+        ItemsManager.Instance.hint.ReduceCount(39);
+        Play.Do("call UIGame ToggleHint");
+        Play.Do("call UIGetHints(Clone) ClickWatch");
+        Play.Do("wait 1");
+        Assert.Equal(10, ItemsManager.Instance.hint.getCount());
+        Assert.True(Shown("UIGotHints(Clone)") && UI.uiGame.isHintOn);
+
+        Application.internetReachability = NetworkReachability.NotReachable;
+        try
+        {
+            Play.Restart();
+            Open("p01");
+            Play.Do("call UIGame ToggleHint");
+            ItemsManager.Instance.hint.ReduceCount(10);
+            Play.Do("call UIGame ToggleHint");
+            Play.Do("call UIGetHints(Clone) ClickWatch");
+            Play.Do("wait 1");
+            Assert.True(Shown("UITipVideoUnavailable(Clone)") && !UI.uiGame.isHintOn);
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+    }
+
+    [Fact]
+    public void ToolsSwitchNumbersZoomPanAndMusic()
+    {
+        Play.Start();
+        Open("p01");
+        GameObject number = UI.uiBoard.polyList[1].GetComponentInChildren<TextMesh>(true).gameObject;
+        Play.Do("call UIGame ToggleNumber");
+        Assert.False(number.activeSelf);
+        Play.Do("call UIGame ToggleNumber");
+        Assert.True(number.activeSelf);
+
+        Transform cam = UI.gameCamera.transform;
+        Play.Do("call UIGame ToggleZoom");
+        Play.Do("wait 1");
+        Assert.Equal(new Vector3(0, 0, UI.originFocalDist), cam.position);
+        Play.Do("wheel UIBoard 0.5");
+        Assert.Equal(UI.GetCameraDistanceByScale(1.5f), cam.position.z);
+        Play.Do("drag UIBoard 300 500");
+        // The picture follows the pointer: 60 and 140 px at scale 1.5 move the camera 40 and 93.3.
+        Assert.Equal(40f, cam.position.x, 2);
+        Assert.Equal(93.33f, cam.position.y, 2);
+        Play.Do("call UIGame ToggleZoom");
+        Play.Do("wait 1");
+        Assert.Equal(1f, UI.uiBoard.cameraViewScale);
+        Play.Do("call UIGame ToggleZoom");
+        Play.Do("wait 1");
+        Assert.Equal(UI.GetCameraDistanceByScale(UI.uiBoard.minMatchScale), cam.position.z);
+
+        Play.Do("call UIGame ToggleSound");
+        Assert.True(UI.mMusic.isPlaying && DataSetting.Instance.GetMusic());
+        Play.Do("call UIGame ToggleSound");
+        Assert.False(UI.mMusic.isPlaying || DataSetting.Instance.GetMusic());
+    }
+
+    [Fact]
+    public void TheLastPieceFinishesThePictureAndItsPhotoIsSaved()
+    {
+        Play.Start();
+        Open("p01");
+        for (int i = 0; i < 6; i++)
+        {
+            // Zoomed out, a lifted piece zooms the board to its outline in the middle.
+            Play.Do("call UIGame ToggleZoom");
+            Play.Do("wait 1");
+            Play.Do("drag UIPolyButton(Clone) 360 640");
+        }
+        Assert.Contains("p01", DataLevel.Instance.LoadFinishedLevel());
+        Play.Do("wait 2");
+        Assert.False(Shown("mSaveButton"));
+        Play.Do("click mStars4");
+        Play.Do("wait 3");
+        Assert.False(RateController.Instance.IsShowRate());
+        Assert.All(UI.uiBoard.polyList, p => Assert.Equal(p.svgColor, Colour(p)));
+        Assert.True(Shown("mWaterMask") && Shown("mSaveButton") && Shown("mTopComplete"));
+
+        Play.Do("call UIGame SavePhoto");
+        Assert.Single(Directory.GetFiles(Path.Combine(Play.Save, "Gallery", "album"), "*.png"));
+        Assert.True(Shown("UITipSaved(Clone)"));
+
+        Play.Do("wait 3");
+        Play.Do("call UIGame ExitGame");
+        Play.Do("wait 2");
+        Open("p01");
+        Play.Do("wait 1");
+        Assert.Empty(UI.uiGame.polyButtons);
+        Assert.False(Shown("UITipRate(Clone)"));
+        Assert.True(Shown("mSaveButton") && Shown("mTopComplete"));
+    }
+}
