@@ -47,6 +47,7 @@ public class UILibrary : UIDialog
 		mDefaultScrollPos = mScroll.content.transform.localPosition;
 
 		Messenger.AddListener ("AD_PLACEMENT_READY", InsertBannerAdPlacement);
+		Messenger.AddListener<UIAdPlacement> ("AD_PLACEMENT_FILE_NOT_FOUND", OnAdPlacementFail);
 		Messenger.AddListener<string> ("game_poly_update", OnPolyImageUpdate);
 
 		string restPolyName = DataStatistics.Instance.GetRestPolyName ();

@@ -196,6 +196,17 @@ public class MoneyTests
     }
 
     [Fact]
+    public void AnInHouseAdWhosePictureIsGoneLeavesNoTile()
+    {
+        Play.Start();
+        foreach (string file in Directory.GetFiles(Path.Combine(Play.Save, "AssetCache")))
+            File.Delete(file);
+        Play.Do("scroll mScroll 0");
+        Engine.Run(1f);
+        Assert.Null(UIControl.gUIControl.uiLibrary.mScroll.content.GetComponentInChildren<UIAdPlacement>());
+    }
+
+    [Fact]
     public void RewardBoardOffersDownloadThenCollectOnceInstalled()
     {
         Application.platform = RuntimePlatform.Android;
