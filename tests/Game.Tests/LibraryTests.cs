@@ -131,6 +131,9 @@ public class LibraryTests
         Assert.Equal(1, daily.GetStateByDateTime(today.Year, today.Month, today.Day));
         Assert.Equal(10f / days, UI.uiDaily.mProgressBar.fillAmount);
         Assert.Equal(new[] { true, false, false }, crowns());
+        Play.Restart();
+        daily = DataDailyChallenge.Instance;
+        Assert.Equal(1, daily.GetStateByDateTime(today.Year, today.Month, today.Day));
 
         for (int d = 1; d <= days; d++)
             daily.SetDailyWin(today.AddDays(d - today.Day));
