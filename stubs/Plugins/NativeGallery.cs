@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class NativeGallery
 {
-    public enum Permission { Denied, Granted }
+    public enum Permission { Granted }
 
     public static Permission SaveImageToGallery(byte[] mediaBytes, string album, string filename)
     {

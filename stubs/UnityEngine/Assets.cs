@@ -143,13 +143,9 @@ namespace UnityEngine
         }
         public Color color { get; set; } = Color.white;
         public void SetFloat(string name, float value) { mFloats[name] = value; }
-        public float GetFloat(string name) => mFloats.TryGetValue(name, out float v) ? v : 0f;
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get; set; }
-    }
+    public class AudioClip : Object { }
 
     public class AnimationClip : Object
     {

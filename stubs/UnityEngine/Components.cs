@@ -77,7 +77,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < positions.Length && i < mPositions.Length; i++) mPositions[i] = positions[i];
         }
-        public Vector3 GetPosition(int index) => mPositions[index];
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public float startWidth { get; set; } = 1f;

@@ -28,7 +28,6 @@ namespace UnityEngine
         public static void Frame()
         {
             sFrame++;
-            Input.BeginFrame();
             Behaviour[] list = sBehaviours.ToArray();
             foreach (Behaviour b in list)
             {
@@ -52,7 +51,6 @@ namespace UnityEngine
             }
             Resume(Phase.EndOfFrame);
             DestroyPending();
-            Input.EndFrame();
         }
 
         /// <summary>Runs frames for that much game time.</summary>
@@ -459,12 +457,11 @@ namespace UnityEngine
         public Vector2 position;
     }
 
-    /// <summary>Pointer and keys as the host sets them; there is no touch screen (touchCount 0).</summary>
+    /// <summary>Pointer as the host sets it; no key is pressed and there is no touch screen (touchCount 0).</summary>
     public static class Input
     {
         static readonly bool[] sButtons = new bool[3];
         static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
-        static readonly HashSet<KeyCode> sKeys = new HashSet<KeyCode>(), sNextKeys = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; set; }
         public static int touchCount => 0;
@@ -474,25 +471,12 @@ namespace UnityEngine
         public static float GetAxis(string axisName) => sAxes.TryGetValue(axisName, out float v) ? v : 0f;
         public static void SetAxis(string axisName, float value) => sAxes[axisName] = value;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool GetKeyDown(KeyCode key) => sKeys.Contains(key);
-
-        /// <summary>The key reads as pressed during the next frame only.</summary>
-        public static void SetKeyDown(KeyCode key) => sNextKeys.Add(key);
-
-        internal static void BeginFrame()
-        {
-            sKeys.UnionWith(sNextKeys);
-            sNextKeys.Clear();
-        }
-
-        internal static void EndFrame() => sKeys.Clear();
+        public static bool GetKeyDown(KeyCode key) => false;
 
         internal static void Reset()
         {
             Array.Clear(sButtons);
             sAxes.Clear();
-            sKeys.Clear();
-            sNextKeys.Clear();
             mousePosition = Vector3.zero;
         }
     }

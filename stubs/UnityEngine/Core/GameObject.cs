@@ -155,7 +155,6 @@ namespace UnityEngine
 
         public override string name { get => mGameObject?.name; set => mGameObject.name = value; }
 
-        public Component GetComponent(Type type) => mGameObject.GetComponent(type);
         public T GetComponent<T>() => mGameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => mGameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => mGameObject.GetComponentsInChildren<T>(includeInactive);

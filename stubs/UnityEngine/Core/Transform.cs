@@ -101,21 +101,6 @@ namespace UnityEngine
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        /// <summary>A child by name, or by a path of names such as "a/b".</summary>
-        public Transform Find(string name)
-        {
-            Transform t = this;
-            foreach (string part in name.Split('/'))
-            {
-                t = t.mChildren.Find(c => c.name == part);
-                if (t == null)
-                {
-                    return null;
-                }
-            }
-            return t;
-        }
-
         /// <summary>foreach over the children (a snapshot, so the loop may move or destroy them).</summary>
         public IEnumerator GetEnumerator() => mChildren.ToArray().GetEnumerator();
     }

@@ -11,7 +11,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<A> mListeners = new List<A>();
         public void AddListener(A call) { mListeners.Add(call); }
-        public void RemoveListener(A call) { mListeners.Remove(call); }
         public void RemoveAllListeners() { mListeners.Clear(); }
     }
 

@@ -4,7 +4,7 @@ namespace UnityEngine
     [System.Serializable]
     public class RectOffset
     {
-        public int left, right, top, bottom;
+        public int left, right;
     }
 }
 
