@@ -706,6 +706,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
                     // For example, on a 1000 px wide screen a 100 px spread adds 0.7; moves under
                     // width / 80 (12.5 px here) are ignored until they add up.
                     float factor = (mNewDoubleTouchDistance - mLastDoubleTouchDistance) / Screen.width * 7;
+                    lastViewScale = cameraViewScale;
                     cameraViewScale = Mathf.Max(Mathf.Min(cameraViewScale + factor, maxScale),minScale);
                     UIControl.gUIControl.ZoomCamera(cameraViewScale);
                     // Shape status is rebuilt only when the scale crosses numberShowScale in
@@ -735,6 +736,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
                     if (Mathf.Abs(Input.GetAxis("Mouse ScrollWheel") * 100) > 0)
                     {
                         float factor = Input.GetAxis("Mouse ScrollWheel");
+                        lastViewScale = cameraViewScale;
                         cameraViewScale = Mathf.Max(Mathf.Min(cameraViewScale + factor, maxScale), minScale);
 
                         UIControl.gUIControl.ZoomCamera(cameraViewScale);

@@ -166,8 +166,8 @@ public class UIGame : UIDialog
             StartCoroutine(SetTopPos(-80f));
         }
 
-        ResetHintTipsWaitTime();
         ResetUI();
+        ResetHintTipsWaitTime();
 
         // The first-unpainted hint and the first-play guide wait until the bottom bar's show
         // animation calls back.
@@ -579,6 +579,7 @@ public class UIGame : UIDialog
         {
             mHintOn.SetActive(false);
             mHintOff.SetActive(true);
+            isHintOn = false;
 
             mHintCounter.SetActive(false);
             mHintAdd.SetActive(true);

@@ -88,11 +88,18 @@ public class PlayTests
 
         // The rest of the hints used up.
         ItemsManager.Instance.hint.ReduceCount(39);
+        Assert.False(UI.uiGame.isHintOn);
         Play.Do("call UIGame ToggleHint");
         Play.Do("call UIGetHints(Clone) ClickWatch");
         Play.Do("wait 1");
         Assert.Equal(10, ItemsManager.Instance.hint.getCount());
         Assert.True(Shown("UIGotHints(Clone)") && UI.uiGame.isHintOn);
+        // The next picture starts with hint off, and the idle tip comes after 8 s.
+        Play.Do("call UIGame ExitGame");
+        Play.Do("wait 1");
+        Open("p06");
+        Play.Do("wait 6");
+        Assert.True(Shown("mUseHintTips"));
 
         Application.internetReachability = NetworkReachability.NotReachable;
         try
@@ -124,11 +131,14 @@ public class PlayTests
         Assert.True(number.activeSelf);
 
         Transform cam = UI.gameCamera.transform;
+        Play.Do("wheel UIBoard -1");
         Play.Do("call UIGame ToggleZoom");
         Play.Do("wait 1");
         Assert.Equal(new Vector3(0, 0, UI.originFocalDist), cam.position);
+        Assert.False(number.activeSelf);
         Play.Do("wheel UIBoard 0.5");
         Assert.Equal(UI.GetCameraDistanceByScale(1.5f), cam.position.z);
+        Assert.True(number.activeSelf);
         Play.Do("drag UIBoard 300 500");
         // The picture follows the pointer: 60 and 140 px at scale 1.5 move the camera 40 and 93.3.
         Assert.Equal(40f, cam.position.x, 2);
