@@ -15,9 +15,10 @@ public class AdSdk : Singleton<AdSdk>
     private bool mBannerWanted = false;
 
     /// <summary>
-    /// Read on first use, so the share, contact and redirect values work even when ads stay off.
+    /// Read on first use, so the share, contact and redirect values work even when ads stay off;
+    /// WatchDog reads its filter from it too.
     /// </summary>
-    private AdConfig conf
+    public AdConfig conf
     {
         get
         {

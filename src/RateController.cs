@@ -21,12 +21,12 @@ public class RateController : Singleton<RateController>
     }
 
     /// <summary>
-    /// Any rating opens the store page, as UIOption.Rate does.
+    /// Any rating opens the store page through UIOption.Rate.
     /// </summary>
     public void Rate(int stars)
     {
         Debug.Log("polyart: rate stars = " + stars);
         SetIsRated(true);
-        Application.OpenURL("market://details?id=" + Application.identifier);
+        UIControl.gUIControl.uiOption.Rate();
     }
 }

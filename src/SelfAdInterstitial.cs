@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -43,17 +42,6 @@ public class SelfAdInterstitial : UIFloatDialog
     public void ShowAdInterstitial()
     {
         Show(true);
-        StartCoroutine(DoSetTexture());
-    }
-
-    IEnumerator DoSetTexture()
-    {
-        string localUrl = adUnit.texutre;
-        if (!localUrl.Contains("file:///"))
-            localUrl = "file:///" + localUrl;
-        WWW www = new WWW(localUrl);
-        yield return www;
-        if (string.IsNullOrEmpty(www.error) && null != www.texture)
-            uiAdImage.texture = www.texture;
+        StartCoroutine(SolviVex.Utils.SetTexture(uiAdImage, adUnit.texutre));
     }
 }

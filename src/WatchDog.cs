@@ -18,8 +18,7 @@ public class WatchDog : Singleton<WatchDog>
     /// </summary>
     public void CheckDog(string ip, Callback done)
     {
-        AdConfig conf = new AdConfig();
-        conf.Init();
+        AdConfig conf = Singleton<AdSdk>.Instance.conf;
         string region = RegionInfo.CurrentRegion.TwoLetterISORegionName;
         isDog = false;
         isTeu = false;

@@ -172,9 +172,7 @@ public static class Commands
     {
         Vector2 from = Where(go);
         PointerEventData e = new PointerEventData { position = from };
-        Input.mousePosition = from;
-        Input.SetMouseButton(0, true);
-        Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
+        Press(go, e, true);
         Engine.Run(0.6f);
         Send<IBeginDragHandler>(go, h => h.OnBeginDrag(e));
         for (int i = 1; i <= 30; i++)
@@ -185,8 +183,7 @@ public static class Commands
             Engine.Frame();
         }
         Send<IEndDragHandler>(go, h => h.OnEndDrag(e));
-        Input.SetMouseButton(0, false);
-        Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
+        Press(go, e, false);
         Engine.Run(0.5f);
         return "dragged " + go.name + " from " + from + " to " + to;
     }
@@ -197,16 +194,26 @@ public static class Commands
     static string Wheel(GameObject go, float delta)
     {
         PointerEventData e = new PointerEventData { position = Where(go) };
-        Input.mousePosition = e.position;
-        Input.SetMouseButton(0, true);
-        Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
+        Press(go, e, true);
         Input.SetAxis("Mouse ScrollWheel", delta);
         Engine.Frame();
         Input.SetAxis("Mouse ScrollWheel", 0);
-        Input.SetMouseButton(0, false);
-        Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
+        Press(go, e, false);
         Engine.Frame();
         return "turned the wheel by " + delta + " on " + go.name;
+    }
+
+    /// <summary>
+    /// Presses or releases the mouse button at the event's position on the object.
+    /// </summary>
+    static void Press(GameObject go, PointerEventData e, bool down)
+    {
+        Input.mousePosition = e.position;
+        Input.SetMouseButton(0, down);
+        if (down)
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
+        else
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
     }
 
     /// <summary>

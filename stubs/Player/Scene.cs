@@ -98,7 +98,6 @@ public static class Scene
         foreach (Component c in new List<Component>(sLinks.Values))
             Wire(c);
         Wire(control);
-        Wire(board.GetComponent<UIBoard>());
         // The daily calendar too waits inactive: its Awake starts the timer that lets it page,
         // which closing it at start would stop.
         foreach (Type t in new[] { typeof(UITopicLibrary), typeof(UIMore), typeof(UIQuitWindow), typeof(SelfAdQuitDialog), typeof(UITimeOut), typeof(UIHintGuide), typeof(UIDaily) })
