@@ -16,20 +16,11 @@ public class LibraryTests
     }
 
     /// <summary>
-    /// Taps the picture's tile in that list and waits for the board.
-    /// </summary>
-    static void Open(ScrollRect scroll, string pic)
-    {
-        scroll.content.GetComponentsInChildren<UIPaintImageItem>().First(t => t.mDataLevelName == pic).OnClick();
-        Play.Do("wait 3");
-    }
-
-    /// <summary>
     /// Paints a library picture's shape 1 (the opening zoom centres it) and leaves.
     /// </summary>
     static void PaintOne(string pic)
     {
-        Open(UI.uiLibrary.mScroll, pic);
+        Play.Open(pic, UI.uiLibrary.mScroll);
         Play.Do("drag UIPolyButton(Clone) 360 640");
         Do("call UIGame ExitGame", 3);
     }
@@ -38,11 +29,6 @@ public class LibraryTests
     {
         Play.Do(command);
         Play.Do("wait " + wait);
-    }
-
-    static bool Shown(string name)
-    {
-        return Commands.Find(name).activeSelf;
     }
 
     static string Month(DateTime d)
@@ -86,7 +72,7 @@ public class LibraryTests
         Play.Restart();
         Do("call UILibrary ShowMyWorks");
         Assert.Equal(new[] { "p04", "p01" }, Tiles(UI.uiMyWorks.mScroll));
-        Open(UI.uiMyWorks.mScroll, "p01");
+        Play.Open("p01", UI.uiMyWorks.mScroll);
         Assert.Equal("p01", UI.mCurrentDataLevel.fileName);
         Assert.Equal(new[] { false, true }, UI.uiGame.polyButtons.Take(2).Select(b => b.gameObject.activeSelf));
     }
@@ -99,12 +85,12 @@ public class LibraryTests
         Assert.Equal("Holiday", UI.uiTopicLibrary.mTitle.text);
         Assert.Equal(new[] { "t01", "t02", "t03" }, Tiles(UI.uiTopicLibrary.mScroll));
 
-        Open(UI.uiTopicLibrary.mScroll, "t01");
+        Play.Open("t01", UI.uiTopicLibrary.mScroll);
         Assert.Equal("t01", UI.mCurrentDataLevel.fileName);
         Do("call UIGame ExitGame", 3);
-        Assert.True(Shown("UITopicLibrary"));
+        Assert.True(Play.Shown("UITopicLibrary"));
         Do("call UITopicLibrary DoClose");
-        Assert.True(Shown("UILibrary") && !Shown("UITopicLibrary"));
+        Assert.True(Play.Shown("UILibrary") && !Play.Shown("UITopicLibrary"));
     }
 
     [Fact]
@@ -124,10 +110,10 @@ public class LibraryTests
         Assert.Equal(Enumerable.Range(1, today.Day).Reverse().Select(d => "d" + d.ToString("00")), Tiles(UI.uiDaily.mScroll));
         Assert.All(UI.uiDaily.mScroll.content.GetComponentsInChildren<UIPaintImageItem>(), t => Assert.Equal(t.dailyDate != today, t.mVideo.activeSelf));
 
-        Open(UI.uiDaily.mScroll, "d" + today.Day.ToString("00"));
+        Play.Open("d" + today.Day.ToString("00"), UI.uiDaily.mScroll);
         Do("call UIBoard AutoComplete", 3);
         Do("call UIGame ExitGame", 3);
-        Assert.True(Shown("UIDaily"));
+        Assert.True(Play.Shown("UIDaily"));
         Assert.Equal(1, daily.GetStateByDateTime(today.Year, today.Month, today.Day));
         Assert.Equal(10f / days, UI.uiDaily.mProgressBar.fillAmount);
         Assert.Equal(new[] { true, false, false }, crowns());
@@ -175,7 +161,7 @@ public class LibraryTests
         for (int i = 1; i < path.Length; i++)
         {
             Do("call " + path[i - 1] + " Show" + path[i].Substring(2));
-            Assert.Equal(new[] { path[i] }, new[] { "UILibrary", "UIMyWorks", "UIDaily", "UIOption" }.Where(Shown));
+            Assert.Equal(new[] { path[i] }, new[] { "UILibrary", "UIMyWorks", "UIDaily", "UIOption" }.Where(Play.Shown));
             Assert.Equal(path[i] == "UIDaily", UI.mGameType == Define.GameType.daily);
         }
     }
@@ -202,7 +188,7 @@ public class LibraryTests
         Play.Do("call UIOption Contact");
         Assert.Equal("mailto:support@example.test?subject=My%20Subject&body=My%20Body%0D%0AFull%20of%20non-escaped%20chars", Application.lastOpenedURL);
         Do("call UIOption HowToPlay");
-        Assert.True(Shown("UIGuide(Clone)"));
+        Assert.True(Play.Shown("UIGuide(Clone)"));
     }
 
     [Fact]
@@ -228,31 +214,31 @@ public class LibraryTests
     public void FirstGameGuidePagesHintGuideOnceAndRateStars()
     {
         Play.Start();
-        Open(UI.uiLibrary.mScroll, "p01");
+        Play.Open("p01", UI.uiLibrary.mScroll);
         ScrollRect pages = Commands.Find("mScrollPage").GetComponent<ScrollRect>();
         Play.Do("call UIGuide(Clone) ClickContinue");
         Assert.Equal(0.5f, pages.normalizedPosition.x);
         Play.Do("call UIGuide(Clone) ClickContinue");
         Assert.Equal(1f, pages.normalizedPosition.x);
         Do("call UIGuide(Clone) ClickContinue");
-        Assert.False(Shown("UIGuide(Clone)"));
+        Assert.False(Play.Shown("UIGuide(Clone)"));
 
         Do("call Canvas ShowHintGuide");
-        Assert.True(Shown("UIHintsGuide(Clone)"));
+        Assert.True(Play.Shown("UIHintsGuide(Clone)"));
         Do("call UIHintsGuide(Clone) ClickCancel");
         Do("call Canvas ShowHintGuide");
-        Assert.False(Shown("UIHintsGuide(Clone)"));
+        Assert.False(Play.Shown("UIHintsGuide(Clone)"));
 
         Do("call UIBoard AutoComplete", 3);
-        Assert.True(Shown("UITipRate(Clone)"));
+        Assert.True(Play.Shown("UITipRate(Clone)"));
         Do("click mStars3");
-        Assert.False(Shown("UITipRate(Clone)"));
+        Assert.False(Play.Shown("UITipRate(Clone)"));
         Assert.Equal(5, DataUser.Instance.GetDataUser().coins);
         Assert.Equal("market://details?id=" + Application.identifier, Application.lastOpenedURL);
         Assert.False(RateController.Instance.IsShowRate());
 
         Do("call UIGame ExitGame", 3);
-        Open(UI.uiLibrary.mScroll, "p04");
-        Assert.False(Shown("UIGuide(Clone)"));
+        Play.Open("p04", UI.uiLibrary.mScroll);
+        Assert.False(Play.Shown("UIGuide(Clone)"));
     }
 }

@@ -13,16 +13,6 @@ using Xunit;
 /// </summary>
 public class MoneyTests
 {
-    static UIPaintImageItem Tile(string id)
-    {
-        return UIControl.gUIControl.uiLibrary.mScroll.content.GetComponentsInChildren<UIPaintImageItem>().First(t => t.mDataLevelName == id);
-    }
-
-    static bool Shown(string name)
-    {
-        return Commands.Find(name).activeInHierarchy;
-    }
-
     // What the game logs while run runs.
     static string Log(Action run)
     {
@@ -58,16 +48,16 @@ public class MoneyTests
     public void VideoLockedPictureOpensAfterTheVideoOrTellsNoneIsReady()
     {
         Play.Start();
-        Tile("p05").OnClick();
+        Play.Tile("p05").OnClick();
         Engine.Run(0.5f);
         Play.Do("call UIUnlock(Clone) ClickOK");
         Engine.Run(2f);
         Assert.True(UIControl.gUIControl.mCurrentDataLevel.fileName == "p05" && UIControl.gUIControl.uiGame.IsShow());
 
         Offline(Play.Restart);
-        Tile("p02").OnClick();
+        Play.Tile("p02").OnClick();
         Engine.Run(0.5f);
-        Assert.True(Shown("UITipVideoUnavailable(Clone)"));
+        Assert.True(Play.Shown("UITipVideoUnavailable(Clone)"));
         Assert.Null(UIControl.gUIControl.mCurrentDataLevel);
     }
 
@@ -76,19 +66,19 @@ public class MoneyTests
     {
         Offline(Play.Start);
         Play.Do("call UIBannerItem(Clone)#2 OnClick");
-        Assert.True(Shown("UITimeOut(Clone)"));
+        Assert.True(Play.Shown("UITimeOut(Clone)"));
 
         Play.Restart();
-        Tile("p03").OnClick();
+        Play.Tile("p03").OnClick();
         Engine.Run(0.5f);
-        Assert.True(Shown("UIPay(Clone)"));
+        Assert.True(Play.Shown("UIPay(Clone)"));
         Assert.Null(UIControl.gUIControl.mCurrentDataLevel);
 
         UnityPurchasing.TestPayNextPurchase();
         IAPManager.Instance.BuyProductID(IAPManager.yearlyGooglePlaySubscription, null);
         Play.Restart();
         Assert.DoesNotContain(Commands.Find("mScroll").GetComponentsInChildren<UIPaintImageItem>(), t => t.mPay.activeSelf || t.mVideo.activeSelf);
-        Tile("p03").OnClick();
+        Play.Tile("p03").OnClick();
         Engine.Run(2f);
         Assert.Equal("p03", UIControl.gUIControl.mCurrentDataLevel.fileName);
         Assert.Equal(0f, Commands.Find("mTop").GetComponent<RectTransform>().anchoredPosition.y);
@@ -135,7 +125,7 @@ public class MoneyTests
         RectTransform top = Commands.Find("mTop").GetComponent<RectTransform>();
         for (int play = 1; play <= 6; play++)
         {
-            string opened = Log(() => { Tile("p01").OnClick(); Engine.Run(2f); });
+            string opened = Log(() => { Play.Tile("p01").OnClick(); Engine.Run(2f); });
             Assert.Equal(-80f, top.anchoredPosition.y);
             // The banner shown was disposed on leaving: the next one is loaded anew.
             Assert.Equal(play > 1, opened.Contains("Ad view loaded"));
@@ -144,7 +134,7 @@ public class MoneyTests
             Assert.Equal(play == 4, left.Contains("Interstitial ad close"));
         }
 
-        Tile("p01").OnClick();
+        Play.Tile("p01").OnClick();
         Engine.Run(2f);
         for (int i = 0; i < 6; i++)
         {
@@ -262,7 +252,7 @@ public class MoneyTests
         try
         {
             Play.Start();
-            Assert.True(Shown("UIGDPRConfirmDialog(Clone)"));
+            Assert.True(Play.Shown("UIGDPRConfirmDialog(Clone)"));
             Play.Do("click mDisagreeBtn");
             Engine.Run(0.5f);
             Assert.Throws<ArgumentException>(() => Commands.Find("UIGDPRConfirmDialog(Clone)"));

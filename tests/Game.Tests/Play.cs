@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -34,5 +36,28 @@ public static class Play
         string result = Commands.Run(command);
         Assert.DoesNotContain("error", result);
         return result;
+    }
+
+    public static bool Shown(string name)
+    {
+        return Commands.Find(name).activeInHierarchy;
+    }
+
+    /// <summary>
+    /// The picture's tile in that list (the library's by default).
+    /// </summary>
+    public static UIPaintImageItem Tile(string pic, ScrollRect scroll = null)
+    {
+        scroll = scroll ?? UIControl.gUIControl.uiLibrary.mScroll;
+        return scroll.content.GetComponentsInChildren<UIPaintImageItem>().First(t => t.mDataLevelName == pic);
+    }
+
+    /// <summary>
+    /// Taps the picture's tile and waits for the board.
+    /// </summary>
+    public static void Open(string pic, ScrollRect scroll = null)
+    {
+        Tile(pic, scroll).OnClick();
+        Do("wait 3");
     }
 }

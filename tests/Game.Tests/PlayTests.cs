@@ -9,31 +9,16 @@ public class PlayTests
 {
     static UIControl UI => UIControl.gUIControl;
 
-    /// <summary>
-    /// Taps the picture's library tile and waits for the board.
-    /// </summary>
-    static void Open(string pic)
-    {
-        UIPaintImageItem[] tiles = UI.uiLibrary.mScroll.content.GetComponentsInChildren<UIPaintImageItem>();
-        Play.Do("call UIPaintImageItem(Clone)#" + (Array.FindIndex(tiles, t => t.mDataLevelName == pic) + 1) + " OnClick");
-        Play.Do("wait 3");
-    }
-
     static Color Colour(UIPoly p)
     {
         return p.GetComponentInChildren<MeshRenderer>(true).material.color;
-    }
-
-    static bool Shown(string name)
-    {
-        return Commands.Find(name).activeInHierarchy;
     }
 
     [Fact]
     public void OpeningAPictureBuildsBoardAndTrayAndZoomsToTheFirstShape()
     {
         Play.Start();
-        Open("p01");
+        Play.Open("p01");
 
         Assert.True(UI.uiGame.gameObject.activeSelf && !UI.uiLibrary.gameObject.activeSelf && !UI.uiLoading.gameObject.activeSelf);
         Assert.Equal(6, UI.uiBoard.polyList.Count);
@@ -47,7 +32,7 @@ public class PlayTests
     public void APieceOnItsOutlinePaintsAndIsKeptAfterLeavingAndOpeningAgain()
     {
         Play.Start();
-        Open("p01");
+        Play.Open("p01");
         // The opening zoom centres shape 1; above the picture is no outline.
         Play.Do("drag UIPolyButton(Clone) 360 640");
         Assert.True(DataLevel.Instance.LoadLevel("p01").isPainted(1));
@@ -68,7 +53,7 @@ public class PlayTests
         Assert.Equal(512, tile.mImage.texture.width);
 
         Play.Restart();
-        Open("p01");
+        Play.Open("p01");
         Assert.Equal(new[] { false, true }, UI.uiGame.polyButtons.Take(2).Select(b => b.gameObject.activeSelf));
         Assert.Equal(UI.uiBoard.polyList[0].svgColor, Colour(UI.uiBoard.polyList[0]));
         Assert.NotEqual(UI.uiBoard.polyList[1].svgColor, Colour(UI.uiBoard.polyList[1]));
@@ -78,7 +63,7 @@ public class PlayTests
     public void AHintZoomsToTheOutlineAndAtZeroAVideoGivesTen()
     {
         Play.Start();
-        Open("p01");
+        Play.Open("p01");
         Play.Do("call UIGame ToggleHint");
         // The hint centres shape 2 200 px above the middle of the screen.
         Play.Do("drag UIPolyButton(Clone)#2 360 840");
@@ -93,25 +78,25 @@ public class PlayTests
         Play.Do("call UIGetHints(Clone) ClickWatch");
         Play.Do("wait 1");
         Assert.Equal(10, ItemsManager.Instance.hint.getCount());
-        Assert.True(Shown("UIGotHints(Clone)") && UI.uiGame.isHintOn);
+        Assert.True(Play.Shown("UIGotHints(Clone)") && UI.uiGame.isHintOn);
         // The next picture starts with hint off, and the idle tip comes after 8 s.
         Play.Do("call UIGame ExitGame");
         Play.Do("wait 1");
-        Open("p06");
+        Play.Open("p06");
         Play.Do("wait 6");
-        Assert.True(Shown("mUseHintTips"));
+        Assert.True(Play.Shown("mUseHintTips"));
 
         Application.internetReachability = NetworkReachability.NotReachable;
         try
         {
             Play.Restart();
-            Open("p01");
+            Play.Open("p01");
             Play.Do("call UIGame ToggleHint");
             ItemsManager.Instance.hint.ReduceCount(10);
             Play.Do("call UIGame ToggleHint");
             Play.Do("call UIGetHints(Clone) ClickWatch");
             Play.Do("wait 1");
-            Assert.True(Shown("UITipVideoUnavailable(Clone)") && !UI.uiGame.isHintOn);
+            Assert.True(Play.Shown("UITipVideoUnavailable(Clone)") && !UI.uiGame.isHintOn);
         }
         finally
         {
@@ -123,7 +108,7 @@ public class PlayTests
     public void ToolsSwitchNumbersZoomPanAndMusic()
     {
         Play.Start();
-        Open("p01");
+        Play.Open("p01");
         GameObject number = UI.uiBoard.polyList[1].GetComponentInChildren<TextMesh>(true).gameObject;
         Play.Do("call UIGame ToggleNumber");
         Assert.False(number.activeSelf);
@@ -160,7 +145,7 @@ public class PlayTests
     public void TheLastPieceFinishesThePictureAndItsPhotoIsSaved()
     {
         Play.Start();
-        Open("p01");
+        Play.Open("p01");
         for (int i = 0; i < 6; i++)
         {
             // Zoomed out, a lifted piece zooms the board to its outline in the middle.
@@ -170,24 +155,24 @@ public class PlayTests
         }
         Assert.Contains("p01", DataLevel.Instance.LoadFinishedLevel());
         Play.Do("wait 2");
-        Assert.False(Shown("mSaveButton"));
+        Assert.False(Play.Shown("mSaveButton"));
         Play.Do("click mStars4");
         Play.Do("wait 3");
         Assert.False(RateController.Instance.IsShowRate());
         Assert.All(UI.uiBoard.polyList, p => Assert.Equal(p.svgColor, Colour(p)));
-        Assert.True(Shown("mWaterMask") && Shown("mSaveButton") && Shown("mTopComplete"));
+        Assert.True(Play.Shown("mWaterMask") && Play.Shown("mSaveButton") && Play.Shown("mTopComplete"));
 
         Play.Do("call UIGame SavePhoto");
         Assert.Single(Directory.GetFiles(Path.Combine(Play.Save, "Gallery", "album"), "*.png"));
-        Assert.True(Shown("UITipSaved(Clone)"));
+        Assert.True(Play.Shown("UITipSaved(Clone)"));
 
         Play.Do("wait 3");
         Play.Do("call UIGame ExitGame");
         Play.Do("wait 2");
-        Open("p01");
+        Play.Open("p01");
         Play.Do("wait 1");
         Assert.Empty(UI.uiGame.polyButtons);
-        Assert.False(Shown("UITipRate(Clone)"));
-        Assert.True(Shown("mSaveButton") && Shown("mTopComplete"));
+        Assert.False(Play.Shown("UITipRate(Clone)"));
+        Assert.True(Play.Shown("mSaveButton") && Play.Shown("mTopComplete"));
     }
 }
