@@ -13,7 +13,7 @@ public class AssetDownloader : Singleton<AssetDownloader>
 {
     private string GetLocalPath(string url)
     {
-        string name = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(url)));
+        string name = BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "");
         return Path.Combine(Application.persistentDataPath, "AssetCache", name + Path.GetExtension(url));
     }
 

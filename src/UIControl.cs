@@ -229,13 +229,13 @@ public class UIControl : MonoBehaviour
 
     public void ShowPay()
     {
-        // Each Show* method below creates its dialog only while the cached field is null. If the
-        // field is already set, the call does nothing, and the dialog is not shown again.
+        // The Show* methods below create their dialog once, while the cached field is null, and
+        // show it on every call; ShowTipDone, ShowRate and ShowGetCrown show it only when created.
         if (uiPay == null)
         {
             uiPay = UIDialog.Create<UIPay>(canvas.transform, "UIPay");
-            uiPay.Show();
         }
+        uiPay.Show();
     }
 
     public void ShowTimeOut()
@@ -243,8 +243,8 @@ public class UIControl : MonoBehaviour
         if (uiTimeOut == null)
         {
             uiTimeOut = UIDialog.Create<UIPopup>(canvas.transform, "UITimeOut");
-            uiTimeOut.Show();
         }
+        uiTimeOut.Show();
 
     }
     public void ShowTipUnlock(Callback closeCallback = null)
@@ -252,10 +252,10 @@ public class UIControl : MonoBehaviour
         if (uiUnlock == null)
         {
             uiUnlock = UIDialog.Create<UIPopup>(canvas.transform, "UIUnlock");
-            if (closeCallback != null)
-                uiUnlock.beforeCloseCallback = closeCallback;
-            uiUnlock.Show();
         }
+        if (closeCallback != null)
+            uiUnlock.beforeCloseCallback = closeCallback;
+        uiUnlock.Show();
 
     }
     public void ShowTipSave(bool isShowSuccess, Callback closeCallback = null)
@@ -264,11 +264,11 @@ public class UIControl : MonoBehaviour
         if (uiTipSave == null)
         {
             uiTipSave = UIDialog.Create<UITipSaved>(canvas.transform, "UITipSaved");
-            uiTipSave.isShowSuccess = isShowSuccess;
-            if (closeCallback != null)
-                uiTipSave.afterCloseCallback = closeCallback;
-            uiTipSave.Show();
         }
+        uiTipSave.isShowSuccess = isShowSuccess;
+        if (closeCallback != null)
+            uiTipSave.afterCloseCallback = closeCallback;
+        uiTipSave.Show();
     }
 
     public void ShowTipDone(Callback closeCallback = null)
@@ -300,8 +300,8 @@ public class UIControl : MonoBehaviour
         if (uiGuide == null)
         {
             uiGuide = UIDialog.Create<UIGuide>(canvas.transform, "UIGuide");
-            uiGuide.Show();
         }
+        uiGuide.Show();
 
     }
 
@@ -310,8 +310,8 @@ public class UIControl : MonoBehaviour
         if (uiHintFetch == null)
         {
             uiHintFetch = UIDialog.Create<UIHintFetch>(canvas.transform, "UIGetHints");
-            uiHintFetch.Show();
         }
+        uiHintFetch.Show();
     }
 
 
@@ -355,8 +355,8 @@ public class UIControl : MonoBehaviour
     /// <param name="rewardNum"></param>
     public void ShowHintReward(int rewardNum, Callback closeCallback = null)
     {
-        // Unlike the other popups, this one is reused. The count is refreshed and the dialog shown
-        // on every call, but the close callback is attached only when it is first created.
+        // The count is refreshed and the dialog shown on every call, but the close callback is
+        // attached only when it is first created.
         if (uiHintReward == null)
         {
             uiHintReward = UIDialog.Create<UIPopup>(canvas.transform, "UIGotHints");
@@ -373,11 +373,11 @@ public class UIControl : MonoBehaviour
         if (uiVideoUnavailable == null)
         {
             uiVideoUnavailable = UIDialog.Create<UITipVideoUnavailable>(canvas.transform, "UITipVideoUnavailable");
-            uiVideoUnavailable.Show();
             // The analytics event is logged only when the dialog is created, not on calls that
             // find it already cached.
             Singleton<AdSdk>.Instance.UmengOnEvent("ex_no_video");
         }
+        uiVideoUnavailable.Show();
 
     }
 

@@ -48,10 +48,11 @@ public class UIMoreListItem : MonoBehaviour
 			}
 			else// 领取
 			{
-				// Collecting broadcasts the reward, marks it claimed, then destroys this item; the
-				// UIMore list still holds the destroyed entry unless RemoveItem is called.
+				// Collecting broadcasts the reward, marks it claimed, then takes this item out of the
+				// UIMore list and destroys it.
 				Messenger.Broadcast("MESSAGE_REWARDED_DOWNLOAD_COMPLETE");
 				Singleton<AdRewardBoard>.Instance.SetRewardGot(mRewardsave.appId);
+				GetComponentInParent<UIMore>().RemoveItem(this);
 				Destroy(this.gameObject);
 				Singleton<AdSdk>.Instance.UmengOnEvent ("UmengMoreGetGiftEvent",mRewardsave.appId);
 			}

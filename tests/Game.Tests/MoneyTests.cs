@@ -9,7 +9,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
-/// Issue 9: locked pictures, the store, ads, in-house ads, the reward board, sharing and consent.
+/// Locked pictures, the store, ads, in-house ads, the reward board, sharing and consent.
 /// </summary>
 public class MoneyTests
 {
@@ -53,9 +53,17 @@ public class MoneyTests
         Play.Do("call UIUnlock(Clone) ClickOK");
         Engine.Run(2f);
         Assert.True(UIControl.gUIControl.mCurrentDataLevel.fileName == "p05" && UIControl.gUIControl.uiGame.IsShow());
+        // A second unlock in the same session shows the tip again and opens that picture.
+        Play.Do("call UIGame ExitGame");
+        Engine.Run(2f);
+        Play.Tile("p02").OnClick();
+        Engine.Run(0.5f);
+        Play.Do("call UIUnlock(Clone) ClickOK");
+        Engine.Run(2f);
+        Assert.True(UIControl.gUIControl.mCurrentDataLevel.fileName == "p02" && UIControl.gUIControl.uiGame.IsShow());
 
         Offline(Play.Restart);
-        Play.Tile("p02").OnClick();
+        Play.Tile("p17").OnClick();
         Engine.Run(0.5f);
         Assert.True(Play.Shown("UITipVideoUnavailable(Clone)"));
         Assert.Null(UIControl.gUIControl.mCurrentDataLevel);
@@ -219,6 +227,12 @@ public class MoneyTests
             Assert.True(items[0].mBtnCollect.activeSelf && !items[1].mBtnCollect.activeSelf);
             Play.Do("click mBtn");
             Assert.Equal(new[] { "com.example.test.sudoku", "com.example.test.garden" }, AdRewardBoard.Instance.GetAdRewardList().Select(a => a.appId));
+            Play.Do("call UIMore DoClose");
+            Play.Do("call UIMore Show");
+            Play.Do("call UIMore UpdateItemNum");
+            Play.Do("call UIMore UpdateItemState");
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "Sudoku Daily", "Garden Match" }, Commands.Find("UIMore").GetComponentsInChildren<UIMoreListItem>().Select(i => i.mTitle.text));
         }
         finally
         {

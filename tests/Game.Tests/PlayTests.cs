@@ -74,7 +74,16 @@ public class PlayTests
         // The rest of the hints used up.
         ItemsManager.Instance.hint.ReduceCount(39);
         Assert.False(UI.uiGame.isHintOn);
+        // Cancelled on its second page, the fetch dialog opens again on its first.
         Play.Do("call UIGame ToggleHint");
+        Play.Do("wait 0.5");
+        Play.Do("call UIGetHints(Clone) ClickContinue");
+        Play.Do("call UIGetHints(Clone) ClickCancel");
+        Play.Do("wait 1");
+        Play.Do("call UIGame ToggleHint");
+        Play.Do("wait 0.5");
+        Assert.True(Play.Shown("UIGetHints(Clone)"));
+        Assert.Equal(0f, Commands.Find("UIGetHints(Clone)").GetComponentInChildren<UnityEngine.UI.ScrollRect>().normalizedPosition.x);
         Play.Do("call UIGetHints(Clone) ClickWatch");
         Play.Do("wait 1");
         Assert.Equal(10, ItemsManager.Instance.hint.getCount());

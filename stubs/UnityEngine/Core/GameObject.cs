@@ -158,6 +158,20 @@ namespace UnityEngine
         public T GetComponent<T>() => mGameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => mGameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => mGameObject.GetComponentsInChildren<T>(includeInactive);
+
+        /// <summary>The first component of type T on this object or up its parent chain.</summary>
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                T found = t.GetComponent<T>();
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return default;
+        }
     }
 
     /// <summary>A component that can be enabled; the host loop sends it the life cycle messages it declares.</summary>
