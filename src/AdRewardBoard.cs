@@ -78,8 +78,7 @@ public class AdRewardBoard : Singleton<AdRewardBoard>
         }
 
         List<SelfAdUnitData> allAds = SelfAd.Instance.GetAvailableInstallAds();
-        // The count is read before the null check below, so a null list throws here.
-        Debug.Log("InitAds allAds: " + allAds.Count);
+        Debug.Log("InitAds allAds: " + (allAds != null ? allAds.Count : 0));
 
         if (allAds != null) {
             

@@ -77,9 +77,11 @@ public class SelfAdQuitDialog : UIFloatDialog
 				yield return null;
 			}
 			Debug.Log ("OnSetTexture www.error = " + www.error);
-			if(string.IsNullOrEmpty(www.error) && null != www.texture){
-				uiAdImage.texture = www.texture;
+			Texture2D texture = www.texture;
+			if(string.IsNullOrEmpty(www.error) && null != texture){
+				uiAdImage.texture = texture;
 			}
+			www.Dispose();
 		}
 		// Runs even with no ad or a failed load, so the dialog always appears, possibly without a
 		// picture.

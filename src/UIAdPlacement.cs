@@ -45,9 +45,10 @@ public class UIAdPlacement : MonoBehaviour
         if (asset != null)
         {
             Debug.Log("SelfAdPlacement: assetName: " + asset.assetName);
-            // The store link is taken before the image loads, so a tap during loading already
-            // opens this asset's URL.
+            // The store link and asset are taken before the image loads, so a tap during loading
+            // already opens and reports this asset.
             marketUrl = asset.url;
+            mCurrentAsset = asset;
             StartCoroutine(SetAssetTexture(asset));
         }
         else
@@ -73,12 +74,12 @@ public class UIAdPlacement : MonoBehaviour
                 {
                     yield return null;
                 }
+                // The placeholder or the previous ad's picture is released for the new one.
+                Destroy(mImage.texture);
                 mImage.texture = www.texture;
+                www.Dispose();
                 (mImage.texture as Texture2D).filterMode = FilterMode.Point;
                 (mImage.texture as Texture2D).Apply();
-                // Set only after a successful load; OnClick reads its assetName, so a tap before
-                // this point finds it null.
-                mCurrentAsset = asset;
                 Singleton<AdSdk>.Instance.UmengOnEvent("ad_native_show", asset.assetName + "_" + adData.id);
             }
             else

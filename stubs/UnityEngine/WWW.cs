@@ -67,6 +67,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Nothing to release: the file was read whole in the constructor.</summary>
+        public void Dispose() { }
+
         /// <summary>Percent-escapes as Uri.EscapeDataString, with spaces as '+' (WWW.EscapeURL's form).</summary>
         public static string EscapeURL(string s) => Uri.EscapeDataString(s).Replace("%20", "+");
         public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
