@@ -58,9 +58,9 @@ public class DataPics
         string dformat = "yyyyMMdd";
         // A date with a space at position 8 also carries a time. "20240102" uses yyyyMMdd, and
         // "20240102 13:30" uses yyyyMMdd HH:mm.
-        if (date.IndexOf(" ") == 8) dformat = "yyyyMMdd HH:mm";
+        if (date.IndexOf(' ') == 8) dformat = "yyyyMMdd HH:mm";
         System.DateTime startTime = new System.DateTime(1970, 1, 1);
-        System.DateTime parseDate = System.DateTime.ParseExact(date, dformat, System.Globalization.CultureInfo.CurrentCulture);
+        System.DateTime parseDate = System.DateTime.ParseExact(date, dformat, System.Globalization.CultureInfo.InvariantCulture);
         System.TimeSpan span = parseDate - startTime;
         // Seconds since 1970-01-01, with no time zone conversion. For example, 19700102 gives
         // 86400.
@@ -101,9 +101,9 @@ public class DataPromo
         is_safe = int.Parse(s[7]);
         visible_day = int.Parse(s[8]);
         string dformat = "yyyyMMdd";
-        if (date.IndexOf(" ") == 8) dformat = "yyyyMMdd HH:mm";
+        if (date.IndexOf(' ') == 8) dformat = "yyyyMMdd HH:mm";
         System.DateTime startTime = new System.DateTime(1970, 1, 1);
-        System.DateTime parseDate = System.DateTime.ParseExact(date, dformat, System.Globalization.CultureInfo.CurrentCulture);
+        System.DateTime parseDate = System.DateTime.ParseExact(date, dformat, System.Globalization.CultureInfo.InvariantCulture);
         System.TimeSpan span = parseDate - startTime;
         timestamp = (int)span.TotalSeconds;
         is_promo = false;
@@ -153,7 +153,7 @@ public class DataBanner
         target_pics = s[7];
         target_date = s[8];
         System.DateTime startTime = new System.DateTime(1970, 1, 1);
-        System.DateTime parseDate = System.DateTime.ParseExact(target_date, "yyyyMMdd", System.Globalization.CultureInfo.CurrentCulture);
+        System.DateTime parseDate = System.DateTime.ParseExact(target_date, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
         System.TimeSpan span = parseDate - startTime;
         timestamp = (int)span.TotalSeconds;
     }
@@ -192,9 +192,9 @@ public class DataDailyPics
         is_safe = int.Parse(s[7]);
         visible_day = int.Parse(s[8]);
         string dformat = "yyyyMMdd";
-        if (date.IndexOf(" ") == 8) dformat = "yyyyMMdd HH:mm";
+        if (date.IndexOf(' ') == 8) dformat = "yyyyMMdd HH:mm";
         System.DateTime startTime = new System.DateTime(1970, 1, 1);
-        System.DateTime parseDate = System.DateTime.ParseExact(date, dformat, System.Globalization.CultureInfo.CurrentCulture);
+        System.DateTime parseDate = System.DateTime.ParseExact(date, dformat, System.Globalization.CultureInfo.InvariantCulture);
         System.TimeSpan span = parseDate - startTime;
         timestamp = (int)span.TotalSeconds;
         is_promo = false;
@@ -332,7 +332,7 @@ public class DataManager : Singleton<DataManager>
         System.DateTime startTime = new System.DateTime(1970, 1, 1);
         System.TimeSpan currentTime = System.DateTime.UtcNow.Date - startTime;
         int base_timestamp = (int)currentTime.TotalSeconds;
-        List<DataPics> todayPicsByCategory = dbManager.Query<DataPics>("SELECT distinct DataPics.* FROM DataCatPicMap, DataPics WHERE DataCatPicMap.category = ? AND DataCatPicMap.pic_id = DataPics.pic_id AND DataPics.timestamp >= ? And DataPics.timestamp < ? ORDER BY pic_id DESC", category, base_timestamp - 86400, base_timestamp);
+        List<DataPics> todayPicsByCategory = dbManager.Query<DataPics>("SELECT distinct DataPics.* FROM DataCatPicMap, DataPics WHERE DataCatPicMap.category = ? AND DataCatPicMap.pic_id = DataPics.pic_id AND DataPics.timestamp >= ? And DataPics.timestamp <= ? ORDER BY pic_id DESC", category, base_timestamp - 86400, base_timestamp);
 
         List<DataPics> dataPromos = dbManager.Query<DataPics>("SELECT distinct DataPics.* FROM DataPromo, DataPics WHERE DataPromo.category = ? AND DataPromo.pic_id = DataPics.pic_id And DataPromo.timestamp < ? ORDER BY priority ASC", category, base_timestamp - 86400);
         List<DataPics> dataPics = dbManager.Query<DataPics>("SELECT distinct DataPics.* FROM DataCatPicMap, DataPics WHERE DataCatPicMap.category = ? AND DataCatPicMap.pic_id = DataPics.pic_id AND DataPics.timestamp < ? ORDER BY pic_id DESC", category, base_timestamp - 86400);

@@ -64,9 +64,9 @@ public struct LABColor
     {
         float cRef = 0.9505f, dRef = 1f, eRef = 1.089f;
         float r = c.r, g = c.g, b = c.b;
-        float xr = r > 0.04045f ? Mathf.Pow((r + 0.055f) / 1.055f, 2.2f) : r / 12.92f;
-        float yr = g > 0.04045f ? Mathf.Pow((g + 0.055f) / 1.055f, 2.2f) : g / 12.92f;
-        float zr = b > 0.04045f ? Mathf.Pow((b + 0.055f) / 1.055f, 2.2f) : b / 12.92f;
+        float xr = r > 0.04045f ? Mathf.Pow((r + 0.055f) / 1.055f, 2.4f) : r / 12.92f;
+        float yr = g > 0.04045f ? Mathf.Pow((g + 0.055f) / 1.055f, 2.4f) : g / 12.92f;
+        float zr = b > 0.04045f ? Mathf.Pow((b + 0.055f) / 1.055f, 2.4f) : b / 12.92f;
         float x = xr * 0.4124f + yr * 0.3576f + zr * 0.1805f;
         float y = xr * 0.2126f + yr * 0.7152f + zr * 0.0722f;
         float z = xr * 0.0193f + yr * 0.1192f + zr * 0.9505f;

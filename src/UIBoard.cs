@@ -642,6 +642,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
         RenderTexture.active = null;
         Destroy(rt);
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         File.WriteAllBytes(localSavePath, bytes);
         if (callback != null)
         {

@@ -566,7 +566,8 @@ public class UIGame : UIDialog
     }
 
     /// <summary>
-    /// At zero hints, hint mode is also shown as off, so a used-up hint cannot stay active.
+    /// At zero hints, hint mode is also turned off and the idle tip timer restarts, so a used-up
+    /// hint cannot stay active.
     /// </summary>
     public void OnHintChanged(int count)
     {
@@ -580,6 +581,7 @@ public class UIGame : UIDialog
             mHintOn.SetActive(false);
             mHintOff.SetActive(true);
             isHintOn = false;
+            ResetHintTipsWaitTime();
 
             mHintCounter.SetActive(false);
             mHintAdd.SetActive(true);

@@ -192,6 +192,7 @@ public class UIPaintImageItem : MonoBehaviour
 				}
 				
 				origin = www.texture;
+				www.Dispose();
 			} else {
 				origin = Resources.Load ("Textures" + folder + fileName) as Texture2D;
 			}

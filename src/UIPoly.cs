@@ -116,8 +116,8 @@ public class UIPoly : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBe
         {
             string[] oCoor = oPath[i].Split(',');
 
-            float pointX = float.Parse(oCoor[0]) * this.drawFactor;
-            float pointY = float.Parse(oCoor[1]) * this.drawFactor;
+            float pointX = float.Parse(oCoor[0], System.Globalization.CultureInfo.InvariantCulture) * this.drawFactor;
+            float pointY = float.Parse(oCoor[1], System.Globalization.CultureInfo.InvariantCulture) * this.drawFactor;
 
             if(i == 0)
             {
@@ -125,7 +125,7 @@ public class UIPoly : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBe
                 continue;
             }
 
-            svgPath += "L" + (pointX - this.defaultPos.x) + "," + (pointY - this.defaultPos.y);
+            svgPath += "L" + (pointX - this.defaultPos.x).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (pointY - this.defaultPos.y).ToString(System.Globalization.CultureInfo.InvariantCulture);
             coorsX.Add(pointX - this.defaultPos.x);
             coorsY.Add(pointY - this.defaultPos.y);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -199,13 +200,23 @@ public class LibraryTests
         DateTime midnight = DateTime.UtcNow.Date;
         Func<string, string, string, List<string>> row = (id, cat, date) => new List<string> { id, "1", "0", cat, "", "1", date, "1", "0" };
         db.InsertCategoryDatas(new List<List<string>> { new List<string> { "zoo", "2", "1" }, new List<string> { "farm", "1", "1" }, new List<string> { "hidden", "0", "0" } });
-        db.InsertPicDatas(new List<List<string>> { row("x1", "zoo", midnight.AddHours(-12).ToString("yyyyMMdd HH:mm")),
-            row("x2", "zoo", midnight.ToString("yyyyMMdd")), row("x3", "zoo|farm", "20250101"), row("x4", "zoo", "20250102") });
-        db.InsertPromoDatas(new List<List<string>> { row("x4", "zoo", "20250102") });
+        // The dates are read the same on a device with another calendar.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+        try
+        {
+            db.InsertPicDatas(new List<List<string>> { row("x1", "zoo", midnight.AddHours(-12).ToString("yyyyMMdd HH:mm", CultureInfo.InvariantCulture)),
+                row("x2", "zoo", midnight.ToString("yyyyMMdd", CultureInfo.InvariantCulture)), row("x3", "zoo|farm", "20250101"), row("x4", "zoo", "20250102") });
+            db.InsertPromoDatas(new List<List<string>> { row("x4", "zoo", "20250102") });
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         Assert.Equal(new[] { "farm", "zoo" }, db.GetCategory().Select(c => c.name));
         Assert.Equal(new[] { "x2", "x1" }, db.GetNewPics().Select(p => p.pic_id));
-        Assert.Equal(new[] { "x1", "x4", "x3" }, db.GetCategoryPics("zoo").Select(p => p.pic_id));
+        Assert.Equal(new[] { "x2", "x1", "x4", "x3" }, db.GetCategoryPics("zoo").Select(p => p.pic_id));
         Assert.Equal(new[] { "x3" }, db.GetCategoryPics("farm").Select(p => p.pic_id));
         Assert.Equal(new[] { "x4", "t01" }, db.GetBannerTargetPics("x4|nothing|t01").Select(p => p.pic_id));
     }

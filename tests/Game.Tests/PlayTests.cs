@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -26,6 +27,25 @@ public class PlayTests
         Vector3 first = UI.uiBoard.polyList[0].GetCenterPosition();
         Assert.Equal(2.5f, UI.uiBoard.cameraViewScale);
         Assert.Equal(new Vector3(first.x, first.y, UI.GetCameraDistanceByScale(2.5f)), UI.gameCamera.transform.position);
+    }
+
+    [Fact]
+    public void APieceReadsItsPathInAnyCultureAndGreysToItsOwnLightness()
+    {
+        Play.Start();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            UIPoly poly = UIPoly.Create(UI.uiBoard.transform, "M0.5,0L512.5,0L512,128.5", new Color(0.5f, 0.5f, 0.5f), 0);
+            Assert.Equal("L0,0L512,0L511.5,128.5Z", poly.svgPath);
+            poly.ToGray();
+            Assert.Equal(0.5f, poly.grayColor.r, 3);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
