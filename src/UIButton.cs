@@ -9,7 +9,8 @@ public class UIButton : Button {
 
 	private string mAudioName;
 
-    void Awake() {
+    protected override void Awake() {
+        base.Awake();
     }
 	
 	public override void OnPointerClick(PointerEventData eventData) {

@@ -225,6 +225,11 @@ public class UIDaily : UIDialog
                 ShowPaintImageGreenDate();
             }
         }
+        // A month with no pictures in the list yet builds nothing; paging is re-enabled all the same.
+        if (startday >= endday)
+        {
+            canClick = true;
+        }
         yield return null;
         mIsCreating = false;
     }

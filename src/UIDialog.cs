@@ -17,6 +17,9 @@ public class UIDialog : XMGameObject
     protected Callback JumpToCallback;
 
     protected List<UIFloatDialog> floatSonDialog = new  List<UIFloatDialog>();
+    private bool mClosing;
+    // The frame whose back key press was taken, so that one press closes one dialog.
+    private static int sBackKeyFrame = -1;
 
     public Callback beforeShowCallback { get; set; }
     public Callback afterShowCallback { get; set; }
@@ -94,6 +97,7 @@ public class UIDialog : XMGameObject
     {
 
         gameObject.SetActive(true);
+        mClosing = false;
         // Son and float-child links are cleared on every Show, so they must be set again after
         // showing.
         sonDialog = null;
@@ -196,9 +200,11 @@ public class UIDialog : XMGameObject
 
     public virtual void Close(bool playAnim = true)
     {
-        // Closing an inactive dialog is ignored, so the callbacks cannot fire twice.
-        if (!gameObject.activeSelf)
+        // Closing an inactive or already closing dialog is ignored, so the callbacks cannot fire
+        // twice.
+        if (!gameObject.activeSelf || mClosing)
             return;
+        mClosing = true;
 
         DoBeforeClose();
 
@@ -314,11 +320,17 @@ public class UIDialog : XMGameObject
 
     void LateUpdate()
     {
-        // Every active dialog gets this LateUpdate, so the Android back key calls DoClose on each
-        // one in the same frame.
-        if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
+        // Every active dialog gets this LateUpdate, but one press of the Android back key calls
+        // DoClose only on the top dialog, or on the float dialog shown last over it.
+        if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape) && sBackKeyFrame != Time.frameCount)
         {
-            DoClose();
+            UIDialog top = UIControl.gUIControl.mCurrentTopDialog;
+            List<UIFloatDialog> floats = top.GetFloatSonDialog();
+            if (this == (floats.Count > 0 ? floats[floats.Count - 1] : top))
+            {
+                sBackKeyFrame = Time.frameCount;
+                DoClose();
+            }
         }
     }
 

@@ -34,6 +34,7 @@ public class UIScrollRectController : MonoBehaviour, UnityEngine.EventSystems.IE
     private float autoScrollTime;
     private bool autoScrollOrder;
     private Coroutine autoScrollCoroutine;
+    private Coroutine horizontalMoveCoroutine;
     private bool hasTitle;
     private bool hasToggle;
     private List<Text> titles = new List<Text>();
@@ -196,13 +197,24 @@ public class UIScrollRectController : MonoBehaviour, UnityEngine.EventSystems.IE
 
     /// <summary>
     /// The removed page is hidden and moved to the end of the list, so it is still counted but lies
-    /// past pageNum.
+    /// past pageNum. Its title moves with it, and the current page stays the one shown.
     /// </summary>
     public void RemovePage(RectTransform page)
     {
         page.gameObject.SetActive(false);
+        int index = pages.IndexOf(page);
         pages.Remove(page);
         pages.Add(page);
+        if (hasTitle)
+        {
+            Text title = titles[index];
+            titles.RemoveAt(index);
+            titles.Add(title);
+        }
+        if (index < currentPageIndex || (index == currentPageIndex && index == pageNum - 1 && index > 0))
+        {
+            currentPageIndex--;
+        }
         for (int i = 0; i < pages.Count; i++)
         {
             pages[i].anchoredPosition = new Vector2((pageSample.sizeDelta.x + pageSpace) * i + eageSpace, 0);
@@ -213,7 +225,8 @@ public class UIScrollRectController : MonoBehaviour, UnityEngine.EventSystems.IE
 
     public RectTransform AddPage()
     {
-        return AddPage(pages.Count);
+        // New pages go after the shown ones, before any removed page.
+        return AddPage(pageNum);
     }
 
     public RectTransform  AddPage(int index)
@@ -397,9 +410,11 @@ public class UIScrollRectController : MonoBehaviour, UnityEngine.EventSystems.IE
             locatTo -= (viewPort.sizeDelta.x - pageSample.sizeDelta.x - 2 * eageSpace) * 0.5f;
         }
 
+        // A snap still running is stopped, so only the newest one places the strip.
+        if (horizontalMoveCoroutine != null) StopCoroutine(horizontalMoveCoroutine);
         if (playAnim)
         {
-            StartCoroutine(MoveHorizontalItemAnim(horizontalScrollArea, horizontalScrollArea.anchoredPosition.x, -locatTo, longer));
+            horizontalMoveCoroutine = StartCoroutine(MoveHorizontalItemAnim(horizontalScrollArea, horizontalScrollArea.anchoredPosition.x, -locatTo, longer));
         }
         else
         {
@@ -407,6 +422,8 @@ public class UIScrollRectController : MonoBehaviour, UnityEngine.EventSystems.IE
         }
         // The index is updated at once, before any animation ends.
         currentPageIndex = index;
+        // A ScrollRect left in vertical mode follows the new page.
+        if (containVerticalMove && mScrollRect.vertical) mScrollRect.content = pages[currentPageIndex];
         UpdateTitlesAndToggles();
     }
 

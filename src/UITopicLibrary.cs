@@ -58,11 +58,15 @@ public  class UITopicLibrary : UIDialog {
         {
             UIPaintImageItem image = UIPaintImageItem.Create(mParent, dataPics[i], ItemClick);
             image.StartUpdate(0);
-            // Duplicate ids keep the first item in the map; later ones are created but not
-            // tracked, so RemoveItems does not destroy them.
+            // Duplicate ids keep the first item in the map; later ones are destroyed at once, since
+            // RemoveItems destroys only the items in the map.
             if (!imageMap.ContainsKey(dataPics[i].pic_id))
             {
                 imageMap.Add(dataPics[i].pic_id, image);
+            }
+            else
+            {
+                Destroy(image.gameObject);
             }
         }
     }

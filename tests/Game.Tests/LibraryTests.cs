@@ -54,6 +54,14 @@ public class LibraryTests
         Assert.Equal(360f, Commands.Where(pages[1].gameObject).x);
         Play.Do("drag PageSample 600 640");
         Assert.Equal(360f, Commands.Where(pages[0].gameObject).x);
+
+        // The last page, shown, is removed: a shown page keeps the marker. A page added then is shown.
+        UIScrollRectController banner = UI.uiLibrary.mBannerScrollController;
+        int count = pages.Count(p => p.gameObject.activeSelf);
+        banner.LocateTargetHorizontalItem(count - 1, 0, false);
+        banner.RemovePage(pages[count - 1]);
+        Assert.Contains(banner.togglesLayout.transform.Cast<Transform>(), t => t.gameObject.activeSelf && t.GetChild(0).gameObject.activeSelf);
+        Assert.True(banner.AddPage().gameObject.activeSelf);
     }
 
     [Fact]
@@ -131,6 +139,14 @@ public class LibraryTests
         Assert.Equal(new[] { true, true, true }, crowns());
     }
 
+    static void FirstPlayed(DateTime day)
+    {
+        JObject stats = JObject.Parse(PlayerPrefs.GetString("DataStatistics"));
+        stats["firstTimestamp"] = (int)(day.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds;
+        PlayerPrefs.SetString("DataStatistics", stats.ToString());
+        Play.Restart();
+    }
+
     [Fact]
     public void DailyPagesBackOnlyToTheMonthOfTheFirstPlay()
     {
@@ -141,10 +157,7 @@ public class LibraryTests
 
         // A player who first played last month.
         DateTime last = DateTime.Now.Date.AddMonths(-1);
-        JObject stats = JObject.Parse(PlayerPrefs.GetString("DataStatistics"));
-        stats["firstTimestamp"] = (int)(last.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds;
-        PlayerPrefs.SetString("DataStatistics", stats.ToString());
-        Play.Restart();
+        FirstPlayed(last);
         Do("call UILibrary ShowDaily");
         Do("call UIDaily PreMonthClick");
         Assert.Equal(Month(last), UI.uiDaily.currentMonthText.text);
@@ -152,6 +165,15 @@ public class LibraryTests
         Do("call UIDaily NextMonthClick");
         Assert.Equal(Month(DateTime.Now), UI.uiDaily.currentMonthText.text);
         Assert.All(UI.uiDaily.mScroll.content.GetComponentsInChildren<UIPaintImageItem>(), t => Assert.Equal(DateTime.Now.Month, t.dailyDate.Month));
+
+
+        // Three months ago: the month before this one has no pictures in the list yet.
+        DateTime first = DateTime.Now.Date.AddMonths(-3);
+        FirstPlayed(first);
+        Do("call UILibrary ShowDaily");
+        for (int i = 0; i < 3; i++)
+            Do("call UIDaily PreMonthClick");
+        Assert.Equal(Month(first), UI.uiDaily.currentMonthText.text);
     }
 
     [Fact]
@@ -219,6 +241,26 @@ public class LibraryTests
         Assert.Equal(new[] { "x2", "x1", "x4", "x3" }, db.GetCategoryPics("zoo").Select(p => p.pic_id));
         Assert.Equal(new[] { "x3" }, db.GetCategoryPics("farm").Select(p => p.pic_id));
         Assert.Equal(new[] { "x4", "t01" }, db.GetBannerTargetPics("x4|nothing|t01").Select(p => p.pic_id));
+    }
+
+    [Fact]
+    public void OneBackKeyPressClosesOnlyTheNewestDialog()
+    {
+        Play.Start();
+        Application.platform = RuntimePlatform.Android;
+        try
+        {
+            Play.Open("p01", UI.uiLibrary.mScroll);
+            Do("call Canvas ShowHintGuide");
+            Input.SetKeyDown(KeyCode.Escape, true);
+            Engine.Frame();
+            Input.SetKeyDown(KeyCode.Escape, false);
+            Assert.True(!Play.Shown("UIHintsGuide(Clone)") && Play.Shown("UIGuide(Clone)"));
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.WindowsPlayer;
+        }
     }
 
     [Fact]

@@ -444,6 +444,7 @@ namespace UnityEngine
         public static float time => (float)Engine.Now;
         public static float deltaTime => 1f / 60f;
         public static float realtimeSinceStartup => (float)Engine.Now;
+        public static int frameCount => (int)Engine.sFrame;
     }
 
     public static class Screen
@@ -457,11 +458,12 @@ namespace UnityEngine
         public Vector2 position;
     }
 
-    /// <summary>Pointer as the host sets it; no key is pressed and there is no touch screen (touchCount 0).</summary>
+    /// <summary>Pointer and keys as the host sets them; there is no touch screen (touchCount 0).</summary>
     public static class Input
     {
         static readonly bool[] sButtons = new bool[3];
         static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
+        static readonly HashSet<KeyCode> sKeys = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; set; }
         public static int touchCount => 0;
@@ -471,12 +473,15 @@ namespace UnityEngine
         public static float GetAxis(string axisName) => sAxes.TryGetValue(axisName, out float v) ? v : 0f;
         public static void SetAxis(string axisName, float value) => sAxes[axisName] = value;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool GetKeyDown(KeyCode key) => false;
+        /// <summary>True in the frames while the host holds the key pressed.</summary>
+        public static bool GetKeyDown(KeyCode key) => sKeys.Contains(key);
+        public static void SetKeyDown(KeyCode key, bool down) { if (down) sKeys.Add(key); else sKeys.Remove(key); }
 
         internal static void Reset()
         {
             Array.Clear(sButtons);
             sAxes.Clear();
+            sKeys.Clear();
             mousePosition = Vector3.zero;
         }
     }

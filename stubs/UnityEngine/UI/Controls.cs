@@ -10,6 +10,9 @@ namespace UnityEngine.UI
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
+        /// <summary>Selectable's start (it finds the target graphic); nothing is drawn here.</summary>
+        protected virtual void Awake() { }
+
         /// <summary>Calls onClick when the button is active and enabled.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
