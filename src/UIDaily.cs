@@ -225,7 +225,8 @@ public class UIDaily : UIDialog
                 ShowPaintImageGreenDate();
             }
         }
-        // A month with no pictures in the list yet builds nothing; paging is re-enabled all the same.
+        // A month with no pictures in the list yet builds nothing; paging is re-enabled all the
+        // same.
         if (startday >= endday)
         {
             canClick = true;
