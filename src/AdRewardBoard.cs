@@ -37,7 +37,7 @@ public class AdRewardBoard : Singleton<AdRewardBoard>
             }
             Save();
         }
-        Messenger.AddListener<SelfAdIconData>("AD_ICON_DOWNLOAD_COMPLETED", OnAdIconDownload);
+        Messenger.AddListener<SelfAdIconData>(SelfAdIconData.AD_ICON_DOWNLOAD_COMPLETED, OnAdIconDownload);
     }
 
     // save to persistent disk.

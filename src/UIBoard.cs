@@ -53,10 +53,10 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
     #region MonoBehaviour函数
     void Awake()
     {
-        Messenger.AddListener<UIPoly>("game_finded_poly", OnTargetPolyFinded);
-        Messenger.AddListener<UIPoly>("game_miss_poly", OnTargetPolyMiss);
-        Messenger.AddListener<UIPoly>("game_paint_poly", OnTargetPolyPainted);
-        Messenger.AddListener("game_poly_ready",OnGameReady);
+        Messenger.AddListener<UIPoly>(UIControl.GAME_FINDED_POLY, OnTargetPolyFinded);
+        Messenger.AddListener<UIPoly>(UIControl.GAME_MISS_POLY, OnTargetPolyMiss);
+        Messenger.AddListener<UIPoly>(UIControl.GAME_PAINT_POLY, OnTargetPolyPainted);
+        Messenger.AddListener(UIControl.GAME_POLY_READY,OnGameReady);
         numberShowScale = 1.2f;
         glLineRenderer = gameObject.GetComponent<GLLineRenderer>();
     }
@@ -152,7 +152,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
             yield return StartCoroutine(UIControl.gUIControl.uiGame.ShowBottomPoly(polyList));
         }
         finishedCallback();
-        Messenger.Broadcast("game_poly_ready");
+        Messenger.Broadcast(UIControl.GAME_POLY_READY);
     }
 
     public void ActiveAllNumber(bool isShow = true) {
@@ -392,7 +392,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
         yield return null;
         delayNumberVisible = false;
         ActiveAllNumber(true);
-        Messenger.Broadcast("game_hint_scale_end");
+        Messenger.Broadcast(UIControl.GAME_HINT_SCALE_END);
         if (hasBlink)
         {
             isHintActive = true;
@@ -414,7 +414,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
     /// <param name="isFirst"></param>
     /// <returns></returns>
     public IEnumerator PlayFinishGame(bool isFirst = false) {
-        Singleton<AudioSourcePool>.Instance.PlaySound("Complete.wav");
+        Singleton<AudioSourcePool>.Instance.PlaySound(UIControl.SOUND_FINISHED);
         UIControl.gUIControl.uiGame.HideTools();
         yield return StartCoroutine(CenterPolyParent());
 
@@ -460,7 +460,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
     {
         polyDrawFactor = 2f;
         yield return StartCoroutine(ScalePoly(polyDrawFactor,false,()=> {
-                Messenger.Broadcast("game_hint_scale_end");
+                Messenger.Broadcast(UIControl.GAME_HINT_SCALE_END);
             }));
         Vector3 position = mPolyListParent.position;
         Vector3 endPos = poly.GetCenterPosition();
@@ -509,7 +509,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
         UIControl.gUIControl.ZoomCamera(scale);
         if (callByHint)
         {
-            Messenger.Broadcast("game_hint_scale_end");
+            Messenger.Broadcast(UIControl.GAME_HINT_SCALE_END);
         }
     }
     /// <summary>
@@ -581,7 +581,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
                 yield return new WaitForSeconds(0.1f);
             }
         }
-        Messenger.Broadcast("game_finish_anim_end");
+        Messenger.Broadcast(UIControl.GAME_FINISH_ANIM_END);
     }
 
     private IEnumerator ShowPolyColor(UIPoly poly) {
@@ -788,7 +788,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
             Singleton<DataLevel>.Instance.SetFinishedLevel(polySaver.fileName, true);
             Singleton<AdSdk>.Instance.UmengOnEvent("picture_complete", polySaver.fileName);
             finishCoroutine = StartCoroutine(PlayFinishGame(true));
-            Messenger.Broadcast("game_finished");
+            Messenger.Broadcast(UIControl.GAME_FINISHED);
         }
         else {
             float currentRestPoly = UIControl.gUIControl.uiGame.GetRestPoly();
@@ -798,7 +798,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
     }
 
     private void ShowMatchEffect(UIPoly poly) {
-        Singleton<AudioSourcePool>.Instance.PlaySound("Match.wav");
+        Singleton<AudioSourcePool>.Instance.PlaySound(UIControl.SOUND_MATCH);
         poly.ActiveNumber(false);
         DestroyEffectPoly();
         effectPoly = UIPoly.Create(mPolyListParent.transform, poly.stringPath, poly.svgColor, poly.index, false, false);
@@ -835,7 +835,7 @@ public class UIBoard : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
         Singleton<DataLevel>.Instance.SaveLevel(polySaver.fileName, polySaver);
         Singleton<DataLevel>.Instance.SetFinishedLevel(polySaver.fileName, true);
         finishCoroutine = StartCoroutine(PlayFinishGame(true));
-        Messenger.Broadcast("game_finished");
+        Messenger.Broadcast(UIControl.GAME_FINISHED);
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ public class UIDaily : UIDialog
 
         // Picture updates are only queued here and applied by UpdateImageMap, so items outside the
         // shown month are not refreshed until their month is shown.
-        Messenger.AddListener<string>("game_poly_update", OnPolyImageUpdate);
+        Messenger.AddListener<string>(UIControl.GAME_POLY_UPDATE, OnPolyImageUpdate);
 
         string name = Singleton<DataStatistics>.Instance.GetRestPolyName();
         if (!string.IsNullOrEmpty(name))

@@ -140,9 +140,9 @@ public class UIGame : UIDialog
     private void Awake()
     {
         Messenger.AddListener<int>(ItemsManager.HINT_CHANGED, OnHintChanged);
-        Messenger.AddListener("game_hint_scale_end", OnHintScaleEnd);
-        Messenger.AddListener ("game_finished", OnGameFinished);
-        Messenger.AddListener("game_finish_anim_end", ShowWaterMask);
+        Messenger.AddListener(UIControl.GAME_HINT_SCALE_END, OnHintScaleEnd);
+        Messenger.AddListener (UIControl.GAME_FINISHED, OnGameFinished);
+        Messenger.AddListener(UIControl.GAME_FINISH_ANIM_END, ShowWaterMask);
 
         SetAnimation();
     }
@@ -550,7 +550,7 @@ public class UIGame : UIDialog
         mFinishEffect.SetActive(true);
         ParticleSystem particle = mFinishEffect.GetComponent<ParticleSystem>();
         particle.Play();
-        AudioSourcePool.Instance.PlaySound("Fireworks.wav");
+        AudioSourcePool.Instance.PlaySound(UIControl.SOUND_FIRE);
     }
 
     #endregion

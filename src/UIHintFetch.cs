@@ -62,8 +62,8 @@ public class UIHintFetch : UIFloatDialog
                     AdSdk.Instance.UmengOnEvent("hint_rewardvideo_watch", UIControl.gUIControl.mCurrentDataLevel.fileName);
                     // The reward is given only in the video's completion callback, and hint mode
                     // is forced on even if the count was zero before.
-                    UIControl.gUIControl.ShowHintReward(10, null);
-                    ItemsManager.Instance.hint.AddCount(10);
+                    UIControl.gUIControl.ShowHintReward(UIControl.HINT_REWARD_NUM, null);
+                    ItemsManager.Instance.hint.AddCount(UIControl.HINT_REWARD_NUM);
                     UIControl.gUIControl.uiGame.ToggleHint("on");
                 });
             }
@@ -72,8 +72,8 @@ public class UIHintFetch : UIFloatDialog
                 // Debug builds give the reward without a video, for testing.
                 if (UIControl.gUIControl.IS_DEBUG)
                 {
-                    UIControl.gUIControl.ShowHintReward(10, null);
-                    ItemsManager.Instance.hint.AddCount(10);
+                    UIControl.gUIControl.ShowHintReward(UIControl.HINT_REWARD_NUM, null);
+                    ItemsManager.Instance.hint.AddCount(UIControl.HINT_REWARD_NUM);
                     UIControl.gUIControl.uiGame.ToggleHint("on");
                 }
                 else { 

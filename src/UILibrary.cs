@@ -48,7 +48,7 @@ public class UILibrary : UIDialog
 
 		Messenger.AddListener ("AD_PLACEMENT_READY", InsertBannerAdPlacement);
 		Messenger.AddListener<UIAdPlacement> ("AD_PLACEMENT_FILE_NOT_FOUND", OnAdPlacementFail);
-		Messenger.AddListener<string> ("game_poly_update", OnPolyImageUpdate);
+		Messenger.AddListener<string> (UIControl.GAME_POLY_UPDATE, OnPolyImageUpdate);
 
 		string restPolyName = DataStatistics.Instance.GetRestPolyName ();
 		if (!string.IsNullOrEmpty (restPolyName)) {

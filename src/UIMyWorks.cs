@@ -26,7 +26,7 @@ public class UIMyWorks : UIDialog
 		PreCreatePartItems ();
 		mScroll.onValueChanged.AddListener (ScrollCreatePartItems);
 
-		Messenger.AddListener<string> ("game_poly_update", OnPolyImageUpdate);
+		Messenger.AddListener<string> (UIControl.GAME_POLY_UPDATE, OnPolyImageUpdate);
 	}
 
 	/// <summary>

@@ -578,7 +578,7 @@ public class UIPoly : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBe
         meshRenderer.material.SetFloat("_Alpha", alpha);
     }
 
-    public void ChangeLine(Color color, float width = 0.5f, float alpha = -1f)
+    public void ChangeLine(Color color, float width = DEFAULT_LINE_WIDTH, float alpha = -1f)
     {
         Stroke.startColor = color;
         Stroke.endColor = color;

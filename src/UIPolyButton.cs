@@ -437,7 +437,7 @@ public class UIPolyButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
                 StartCoroutine(PlayMatch(new Callback(
                     () =>
                     {
-                        Messenger.Broadcast("game_paint_poly", targetPoly);
+                        Messenger.Broadcast(UIControl.GAME_PAINT_POLY, targetPoly);
                         // Hidden before ReturnToBottom, so the painted piece goes back to the tray
                         // inactive.
                         gameObject.SetActive(false);
@@ -493,13 +493,13 @@ public class UIPolyButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
                 if (!uiBoard.isTargetPolyHighlight)
                 {
                     RevertRelativePoly();
-                    Messenger.Broadcast("game_finded_poly", targetPoly);
+                    Messenger.Broadcast(UIControl.GAME_FINDED_POLY, targetPoly);
                 }
             }
             else
             {
                 if (uiBoard.isTargetPolyHighlight)
-                    Messenger.Broadcast("game_miss_poly", targetPoly);
+                    Messenger.Broadcast(UIControl.GAME_MISS_POLY, targetPoly);
             }
         }
         else

@@ -16,7 +16,7 @@ public  class UITopicLibrary : UIDialog {
     void Awake()
     {
         // Updates arriving while the dialog is hidden are queued and applied on the next show.
-        Messenger.AddListener<string>("game_poly_update", OnPolyImageUpdate);
+        Messenger.AddListener<string>(UIControl.GAME_POLY_UPDATE, OnPolyImageUpdate);
     }
 
 
