@@ -235,14 +235,13 @@ public class DataManager : Singleton<DataManager>
         {
             DataCategory dataCategory = new DataCategory(item);
             string query = "INSERT INTO DataCategory (name, priority, show) VALUES (?, ?, ?)";
-            int result = dbManager.Execute(query, dataCategory.name, dataCategory.priority, dataCategory.show);
+            dbManager.Execute(query, dataCategory.name, dataCategory.priority, dataCategory.show);
 
         }
     }
 
     public void InsertPicDatas(List<List<string>> datas)
     {
-        System.DateTime startTime = System.DateTime.Now;
         List<DataCatPicMap> dataCatPicMaps = new List<DataCatPicMap>();
         foreach (List<string> item in datas)
         {
@@ -254,13 +253,12 @@ public class DataManager : Singleton<DataManager>
                 dataCatPicMaps.Add(new DataCatPicMap { pic_id = dataPics.pic_id, category = cate });
             }
             string query = "INSERT OR REPLACE INTO DataPics (pic_id, priority, type, category, tags, show, date, timestamp, is_safe, visible_day) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
-            int result = dbManager.Execute(query, dataPics.pic_id, dataPics.priority, dataPics.type, dataPics.category, dataPics.tags, dataPics.show, dataPics.date, dataPics.timestamp, dataPics.is_safe, dataPics.visible_day);
+            dbManager.Execute(query, dataPics.pic_id, dataPics.priority, dataPics.type, dataPics.category, dataPics.tags, dataPics.show, dataPics.date, dataPics.timestamp, dataPics.is_safe, dataPics.visible_day);
             // Old category links for this picture are cleared before the new ones are inserted in
             // bulk below. A picture listed twice in datas still gets its links added twice.
             dbManager.Execute("DELETE FROM DataCatPicMap WHERE pic_id = ?", dataPics.pic_id);
         }
         dbManager.InsertAll(dataCatPicMaps);
-        System.TimeSpan costTime = System.DateTime.Now - startTime;
     }
 
     /// <summary>
@@ -272,7 +270,7 @@ public class DataManager : Singleton<DataManager>
         {
             DataPromo dataPromo = new DataPromo(item);
             string query = "INSERT OR REPLACE INTO DataPromo (pic_id, priority, type, category, tags, show, date, timestamp, is_safe, visible_day) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
-            int result = dbManager.Execute(query, dataPromo.pic_id, dataPromo.priority, dataPromo.type, dataPromo.category, dataPromo.tags, dataPromo.show, dataPromo.date, dataPromo.timestamp, dataPromo.is_safe, dataPromo.visible_day);
+            dbManager.Execute(query, dataPromo.pic_id, dataPromo.priority, dataPromo.type, dataPromo.category, dataPromo.tags, dataPromo.show, dataPromo.date, dataPromo.timestamp, dataPromo.is_safe, dataPromo.visible_day);
         }
     }
 
@@ -286,7 +284,7 @@ public class DataManager : Singleton<DataManager>
         {
             DataBanner dataBanner = new DataBanner(item);
             string query = "INSERT INTO DataBanner (banner_id, banner_type, banner_pic, banner_title, banner_desc, button_tag, button_pic, target_pics, target_date, timestamp) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
-            int result = dbManager.Execute(query, dataBanner.banner_id, dataBanner.banner_type, dataBanner.banner_pic, dataBanner.banner_title, dataBanner.banner_desc, dataBanner.button_tag, dataBanner.button_pic, dataBanner.target_pics, dataBanner.target_date, dataBanner.timestamp);
+            dbManager.Execute(query, dataBanner.banner_id, dataBanner.banner_type, dataBanner.banner_pic, dataBanner.banner_title, dataBanner.banner_desc, dataBanner.button_tag, dataBanner.button_pic, dataBanner.target_pics, dataBanner.target_date, dataBanner.timestamp);
         }
     }
 
@@ -295,12 +293,11 @@ public class DataManager : Singleton<DataManager>
     /// </summary>
     public void InsertDailyDatas(List<List<string>> datas)
     {
-        System.DateTime startTime = System.DateTime.Now;
         foreach (List<string> item in datas)
         {
             DataDailyPics dataPics = new DataDailyPics(item);
             string query = "INSERT OR REPLACE INTO DataDailyPics (pic_id, priority, type, category, tags, show, date, timestamp, is_safe, visible_day) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
-            int result = dbManager.Execute(query, dataPics.pic_id, dataPics.priority, dataPics.type, dataPics.category, dataPics.tags, dataPics.show, dataPics.date, dataPics.timestamp, dataPics.is_safe, dataPics.visible_day);
+            dbManager.Execute(query, dataPics.pic_id, dataPics.priority, dataPics.type, dataPics.category, dataPics.tags, dataPics.show, dataPics.date, dataPics.timestamp, dataPics.is_safe, dataPics.visible_day);
         }
     }
 
@@ -357,19 +354,17 @@ public class DataManager : Singleton<DataManager>
     {
         System.DateTime startTime = new System.DateTime(1970, 1, 1);
         // This uses local time, unlike the UTC bounds in GetNewPics and GetCategoryPics.
-        System.TimeSpan currentTime = System.DateTime.Now.Date - startTime;
-        System.TimeSpan month = System.DateTime.Now - startTime;
-        int base_timestamp = (int)currentTime.TotalSeconds;
-        int month_timestamp = (int)month.TotalSeconds;
+        System.TimeSpan now = System.DateTime.Now - startTime;
+        int now_timestamp = (int)now.TotalSeconds;
 
         int pPlayDay = Singleton<DataStatistics>.Instance.GetPlayDay();
         string lan = "";
-        Debug.Log(string.Format("SELECT * FROM DataPics WHERE DataPics.visible_day = {0} AND DataPics.show = 1 AND DataPics.timestamp < {1} " + lan + " ORDER BY priority DESC", pPlayDay, month_timestamp));
+        Debug.Log(string.Format("SELECT * FROM DataPics WHERE DataPics.visible_day = {0} AND DataPics.show = 1 AND DataPics.timestamp < {1} " + lan + " ORDER BY priority DESC", pPlayDay, now_timestamp));
         // Pictures for exactly the current play day come first, then those unlocked on earlier
         // days. Only pictures dated before now are included.
-        var activeData = dbManager.Query<DataPics>("SELECT * FROM DataPics WHERE DataPics.visible_day = ? AND DataPics.show = 1 AND DataPics.timestamp < ? " + lan + " ORDER BY priority DESC, timestamp DESC", pPlayDay, month_timestamp);
+        var activeData = dbManager.Query<DataPics>("SELECT * FROM DataPics WHERE DataPics.visible_day = ? AND DataPics.show = 1 AND DataPics.timestamp < ? " + lan + " ORDER BY priority DESC, timestamp DESC", pPlayDay, now_timestamp);
 
-        var activeData2 = dbManager.Query<DataPics>("SELECT * FROM DataPics WHERE DataPics.visible_day < ? AND DataPics.show = 1 AND DataPics.timestamp < ? " + lan + " ORDER BY priority DESC, timestamp DESC", pPlayDay, month_timestamp);
+        var activeData2 = dbManager.Query<DataPics>("SELECT * FROM DataPics WHERE DataPics.visible_day < ? AND DataPics.show = 1 AND DataPics.timestamp < ? " + lan + " ORDER BY priority DESC, timestamp DESC", pPlayDay, now_timestamp);
 
         List<DataPics> results = new List<DataPics>();
         results.AddRange(activeData);
@@ -418,12 +413,6 @@ public class DataManager : Singleton<DataManager>
 
     public List<DataDailyPics> GetDailyPics()
     {
-        System.DateTime startTime = new System.DateTime(1970, 1, 1);
-        System.TimeSpan currentTime = System.DateTime.Now.Date - startTime;
-        System.TimeSpan month = System.DateTime.Now - startTime;
-        int base_timestamp = (int)currentTime.TotalSeconds;
-        int month_timestamp = (int)month.TotalSeconds;
-
         int pPlayDay = Singleton<DataStatistics>.Instance.GetPlayDay();
         string lan = "";
         Debug.Log(string.Format("SELECT * FROM DataDailyPics WHERE DataDailyPics.visible_day = {0} AND DataDailyPics.show = 1 " + lan + " ORDER BY priority DESC", pPlayDay));

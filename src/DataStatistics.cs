@@ -9,10 +9,10 @@ public class DataStatistics : Singleton<DataStatistics>
     {
         public DataStatisticsSave()
         {
-            isRated = (false);
-            playtimes = (0);
-            firstTimestamp = (SolviVex.Utils.GetTimeStamp());
-            resttPolyName = (string.Empty);
+            isRated = false;
+            playtimes = 0;
+            firstTimestamp = SolviVex.Utils.GetTimeStamp();
+            resttPolyName = string.Empty;
             restPolyValue = 0;
         }
 

@@ -78,8 +78,7 @@ public class SelfAdPlacementUnitData {
 			ad = new SelfAdUnit ();
 			ad.assetName = asset.assetName;
 
-			string param = string.Empty;
-			param = "utm_source=" + Application.identifier + "&utm_campaign=native," + fromAd;
+			string param = "utm_source=" + Application.identifier + "&utm_campaign=native," + fromAd;
 			string str = System.Uri.EscapeDataString (param);
 
 			ad.url = this.url + "&referrer=" + str;

@@ -73,9 +73,8 @@ public class SelfAdUnitData {
 			ad = new SelfAdUnit ();
 			ad.assetName = asset.assetName;
 
-			string param = string.Empty;
 			// The campaign tag includes the picture name, so clicks can be told apart per picture.
-			param = "utm_source=" + Application.identifier + "&utm_campaign=" + asset.assetName + "," + fromAd;
+			string param = "utm_source=" + Application.identifier + "&utm_campaign=" + asset.assetName + "," + fromAd;
 			string str = System.Uri.EscapeDataString (param);
 
 			ad.url = this.url + "&referrer=" + str;

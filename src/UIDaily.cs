@@ -195,7 +195,6 @@ public class UIDaily : UIDialog
         }
         Debug.Log("currentDate:" + currentDate + ":GetStartDailyDate:" + Singleton<DataDailyChallenge>.Instance.GetStartDailyDate());
         mIsCreating = true;
-        int index = beginIndex;
         int date = endday - startday + 1;
         for (int i = endday - 1; i >= startday; i--)
         {

@@ -632,7 +632,7 @@ public class UIPoly : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBe
             // flipped by then.
             t = Mathf.Clamp(t, 0f, 1f);
             byte alpha = (byte)Mathf.Lerp(endAlpha, startAlpha, t / loop);
-            ChangeColor((Color32)(new Color32(color.r, color.g, color.b, alpha)));
+            ChangeColor(new Color32(color.r, color.g, color.b, alpha));
             yield return new WaitForFixedUpdate();
         }
 

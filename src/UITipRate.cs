@@ -50,40 +50,35 @@ public class UITipRate : UIFloatDialog
 
     public void StarOne(bool ison) {
         if (ison) {
-            int num = 1;
-            StarMark(num);
+            StarMark(1);
         }
     }
     public void StarTow(bool ison)
     {
         if (ison)
         {
-            int num = 2;
-            StarMark(num);
+            StarMark(2);
         }
     }
     public void StarThree(bool ison)
     {
         if (ison)
         {
-            int num = 3;
-            StarMark(num);
+            StarMark(3);
         }
     }
     public void StarFour(bool ison)
     {
         if (ison)
         {
-            int num = 4;
-            StarMark(num);
+            StarMark(4);
         }
     }
     public void StarFive(bool ison)
     {
         if (ison)
         {
-            int num = 5;
-            StarMark(num);
+            StarMark(5);
         }
     }
     public void StarMark(int num) {
