@@ -30,12 +30,12 @@ public class AssetDownloader : Singleton<AssetDownloader>
     /// Tries once and then retries times, each try given timeout seconds. The callback gets the
     /// local path and runs only on success.
     /// </summary>
-    public void DownloadFile(string url, float timeout, int retries, Callback<string> localPath)
+    public void DownloadFile(string url, float timeout, int retries, Callback<string> finished)
     {
-        StartCoroutine(DoDownloadFile(url, timeout, retries, localPath));
+        StartCoroutine(DoDownloadFile(url, timeout, retries, finished));
     }
 
-    IEnumerator DoDownloadFile(string url, float timeout, int retries, Callback<string> localPath)
+    IEnumerator DoDownloadFile(string url, float timeout, int retries, Callback<string> finished)
     {
         for (int i = 0; i <= retries; i++)
         {
@@ -48,8 +48,8 @@ public class AssetDownloader : Singleton<AssetDownloader>
                 string path = GetLocalPath(url);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllBytes(path, www.bytes);
-                if (localPath != null)
-                    localPath(path);
+                if (finished != null)
+                    finished(path);
                 yield break;
             }
             Debug.Log("AssetDownloader failed " + url + ": " + (www.isDone ? www.error : "timeout"));

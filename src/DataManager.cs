@@ -506,15 +506,15 @@ public class DataSetting : Singleton<DataSetting>
     }
 
 
-    public void SetGameSound(bool soun)
+    public void SetGameSound(bool sound)
     {
-        save.sound = soun;
+        save.sound = sound;
         Save();
     }
 
-    public void SetHighlight(bool hig)
+    public void SetHighlight(bool highlight)
     {
-        save.highlight = hig;
+        save.highlight = highlight;
         Save();
     }
 

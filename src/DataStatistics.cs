@@ -75,12 +75,12 @@ public class DataStatistics : Singleton<DataStatistics>
     void InitData()
     {
         Debug.Log("polyart: data statistics init");
-        System.DateTime dates = new DateTime(2018, 9, 1);
-        System.DateTime consT = new DateTime(1970, 1, 1);
-        TimeSpan diff = dates - consT;
+        System.DateTime cutoffDate = new DateTime(2018, 9, 1);
+        System.DateTime epoch = new DateTime(1970, 1, 1);
+        TimeSpan diff = cutoffDate - epoch;
         // Seconds from the Unix epoch to the cutoff date, in the same int form as the stored
         // timestamps.
-        int di = (int)diff.TotalSeconds;
+        int cutoffTimestamp = (int)diff.TotalSeconds;
         try {
             // A failed load is only logged; dataSave stays null and falls through to a fresh
             // record below.
@@ -101,10 +101,10 @@ public class DataStatistics : Singleton<DataStatistics>
             
             // Any stored first-launch time at or before the fixed 2018-09-01 UTC cutoff is raised
             // to that cutoff and saved, so the play-day count never starts earlier.
-            if(dataSave.firstTimestamp <= di)
+            if(dataSave.firstTimestamp <= cutoffTimestamp)
             {
-                Debug.Log("polyart: firstTimestamp = " + dataSave.firstTimestamp + " di = " + di);
-                dataSave.firstTimestamp = di;
+                Debug.Log("polyart: firstTimestamp = " + dataSave.firstTimestamp + " di = " + cutoffTimestamp);
+                dataSave.firstTimestamp = cutoffTimestamp;
                 Save();
             }
         }

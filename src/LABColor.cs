@@ -62,7 +62,7 @@ public struct LABColor
     /// <returns> color in Lab space</returns>
     public static LABColor FromColor(Color c)
     {
-        float cRef = 0.9505f, dRef = 1f, eRef = 1.089f;
+        float xRef = 0.9505f, yRef = 1f, zRef = 1.089f;
         float r = c.r, g = c.g, b = c.b;
         float xr = r > 0.04045f ? Mathf.Pow((r + 0.055f) / 1.055f, 2.4f) : r / 12.92f;
         float yr = g > 0.04045f ? Mathf.Pow((g + 0.055f) / 1.055f, 2.4f) : g / 12.92f;
@@ -70,16 +70,16 @@ public struct LABColor
         float x = xr * 0.4124f + yr * 0.3576f + zr * 0.1805f;
         float y = xr * 0.2126f + yr * 0.7152f + zr * 0.0722f;
         float z = xr * 0.0193f + yr * 0.1192f + zr * 0.9505f;
-        x = x > cRef ? cRef : x;
-        y = y > dRef ? dRef : y;
-        z = z > eRef ? eRef : z;
+        x = x > xRef ? xRef : x;
+        y = y > yRef ? yRef : y;
+        z = z > zRef ? zRef : z;
         x = x < 0 ? 0 : x;
         y = y < 0 ? 0 : y;
         z = z < 0 ? 0 : z;
         LABColor labColor = new LABColor(0, 0, 0);
-        float xr2 = x / cRef;
-        float yr2 = y / dRef;
-        float zr2 = z / eRef;
+        float xr2 = x / xRef;
+        float yr2 = y / yRef;
+        float zr2 = z / zRef;
         xr2 = xr2 > 0.008856f ? Mathf.Pow(xr2, 1.0f / 3) : 7.787f * xr2 + 0.13793103f;
         yr2 = yr2 > 0.008856f ? Mathf.Pow(yr2, 1.0f / 3) : 7.787f * yr2 + 0.13793103f;
         zr2 = zr2 > 0.008856f ? Mathf.Pow(zr2, 1.0f / 3) : 7.787f * zr2 + 0.13793103f;
@@ -95,24 +95,24 @@ public struct LABColor
     /// <param name="lab">color in lab space</param>
     public static Color ToColor(LABColor lab)
     {
-        float cRef = 0.9505f, dRef = 1f, eRef = 1.089f;
+        float xRef = 0.9505f, yRef = 1f, zRef = 1.089f;
         float tRef = 0.20689656f;
         float fy = (lab.l + 16f) / 116f;
         float fx = fy + (lab.a / 500f);
         float fz = fy - (lab.b / 200f);
-        float xr = fx <= tRef ? (fx - 0.13793103f) * 3f * (tRef * tRef) * cRef : cRef * (fx * fx * fx);
-        float yr = fy <= tRef ? (fy - 0.13793103f) * 3f * (tRef * tRef) * dRef : dRef * (fy * fy * fy);
-        float zr = fz <= tRef ? (fz - 0.13793103f) * 3f * (tRef * tRef) * eRef : eRef * (fz * fz * fz);
-        float x = xr * 3.241f - yr * 1.5374f - zr * 0.4986f;
-        float y = -xr * 0.9692f + yr * 1.876f - zr * 0.0416f;
-        float z = xr * 0.0556f - yr * 0.204f + zr * 1.057f;
-        x = x > 0.0031308f ? 1.055f * (Mathf.Pow(x, 1.0f / 2.4f)) - 0.055f : 12.92f * x;
-        y = y > 0.0031308f ? 1.055f * (Mathf.Pow(y, 1.0f / 2.4f)) - 0.055f : 12.92f * y;
-        z = z > 0.0031308f ? 1.055f * (Mathf.Pow(z, 1.0f / 2.4f)) - 0.055f : 12.92f * z;
-        x = x < 0 ? 0 : x;
-        y = y < 0 ? 0 : y;
-        z = z < 0 ? 0 : z;
-        return new Color(x, y, z);
+        float xr = fx <= tRef ? (fx - 0.13793103f) * 3f * (tRef * tRef) * xRef : xRef * (fx * fx * fx);
+        float yr = fy <= tRef ? (fy - 0.13793103f) * 3f * (tRef * tRef) * yRef : yRef * (fy * fy * fy);
+        float zr = fz <= tRef ? (fz - 0.13793103f) * 3f * (tRef * tRef) * zRef : zRef * (fz * fz * fz);
+        float r = xr * 3.241f - yr * 1.5374f - zr * 0.4986f;
+        float g = -xr * 0.9692f + yr * 1.876f - zr * 0.0416f;
+        float b = xr * 0.0556f - yr * 0.204f + zr * 1.057f;
+        r = r > 0.0031308f ? 1.055f * (Mathf.Pow(r, 1.0f / 2.4f)) - 0.055f : 12.92f * r;
+        g = g > 0.0031308f ? 1.055f * (Mathf.Pow(g, 1.0f / 2.4f)) - 0.055f : 12.92f * g;
+        b = b > 0.0031308f ? 1.055f * (Mathf.Pow(b, 1.0f / 2.4f)) - 0.055f : 12.92f * b;
+        r = r < 0 ? 0 : r;
+        g = g < 0 ? 0 : g;
+        b = b < 0 ? 0 : b;
+        return new Color(r, g, b);
     }
 
     public Color ToColor()

@@ -29,8 +29,8 @@ public class UmengRemoteConfig : RemoteConfigProvider
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         activity = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
-        AndroidJavaClass Certification = new AndroidJavaClass("com.umeng.onlineconfig.OnlineConfigAgent");
-        onlineConf = Certification.CallStatic<AndroidJavaObject>("getInstance");
+        AndroidJavaClass agentClass = new AndroidJavaClass("com.umeng.onlineconfig.OnlineConfigAgent");
+        onlineConf = agentClass.CallStatic<AndroidJavaObject>("getInstance");
         onlineConf.Call("updateOnlineConfig", activity);
         onlineConf.Call("setDebugMode", true);
 

@@ -15,7 +15,7 @@ public class SelfAdUnitData {
 	public List<SelfAdUnitAsset> assetsPortrait = new List<SelfAdUnitAsset>();
 	public List<SelfAdUnitAsset> assetsLandscape = new List<SelfAdUnitAsset>();
 
-	public SelfAdUnitData(string url, SelfAd.JsonSelfAdJsonApp appConf){
+	public SelfAdUnitData(string picUrl, SelfAd.JsonSelfAdJsonApp appConf){
 		this.url = appConf.url;
 		this.priority = appConf.priority;
 		this.id = appConf.id;
@@ -32,7 +32,7 @@ public class SelfAdUnitData {
 			int assetPriority = assetStr.Length > 1 ? int.Parse(assetStr [1]) : 1;
 			SelfAdUnitAsset assetItem = new SelfAdUnitAsset ();
 			assetItem.assetName = assetName;
-			assetItem.assetUrl = url + assetName;
+			assetItem.assetUrl = picUrl + assetName;
 			assetItem.priority = assetPriority;
 			assetItem.FetchPicture ();
 			this.assetsPortrait.Add (assetItem);

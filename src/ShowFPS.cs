@@ -17,10 +17,10 @@ public class ShowFPS : MonoBehaviour
     }
     void OnGUI()
     {
-        GUIStyle bb = new GUIStyle();
-        bb.fontSize = 30;
-        bb.normal.textColor = Color.black;
-        GUI.Label(new Rect(100, 100, 1000, 1000), "FPS:" + f_Fps.ToString("f2"), bb);
+        GUIStyle style = new GUIStyle();
+        style.fontSize = 30;
+        style.normal.textColor = Color.black;
+        GUI.Label(new Rect(100, 100, 1000, 1000), "FPS:" + f_Fps.ToString("f2"), style);
     }
     void Update()
     {

@@ -422,8 +422,8 @@ public class UIControl : MonoBehaviour
         {
 
             TextAsset asset = Resources.Load<TextAsset>("Level/json/" + fileName);
-            PolyData pp = JsonConvert.DeserializeObject<PolyData>(asset.text);
-            mCurrentDataLevel = Singleton<DataLevel>.Instance.CreateDataLevel(fileName, levelType, pp, true);
+            PolyData polyData = JsonConvert.DeserializeObject<PolyData>(asset.text);
+            mCurrentDataLevel = Singleton<DataLevel>.Instance.CreateDataLevel(fileName, levelType, polyData, true);
             //创建存档文件。
         }
         // The level type is overwritten even for a level loaded from its save, so the caller's

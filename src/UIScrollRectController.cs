@@ -392,15 +392,15 @@ public class UIScrollRectController : MonoBehaviour, UnityEngine.EventSystems.IE
         if (index < 0) index = 0;
         // With pageNum zero the index becomes -1.
         if (index >= pageNum) index = pageNum - 1;
-        float maxHeight = horizontalScrollArea.sizeDelta.x - viewPort.sizeDelta.x;
+        float maxWidth = horizontalScrollArea.sizeDelta.x - viewPort.sizeDelta.x;
         float locatTo = (pageSample.sizeDelta.x + pageSpace) * index;
         if (index > 0 && space != 0)
         {
             locatTo = (pageSample.sizeDelta.x + pageSpace) * (index - space);
         }
-        if (locatTo > maxHeight)
+        if (locatTo > maxWidth)
         {
-            locatTo = maxHeight;
+            locatTo = maxWidth;
         }
 
         if (index > 0 && index < pageNum - 1)
