@@ -134,8 +134,8 @@ public class UIGame : UIDialog
     private bool systemMusicOn;
 
     /// <summary>
-    /// Listeners are added here and never removed in the code shown, so this screen is expected to
-    /// stay alive across games.
+    /// Listeners are added here and never removed, so this screen is expected to stay alive
+    /// across games.
     /// </summary>
     private void Awake()
     {
